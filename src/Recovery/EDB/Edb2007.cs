@@ -1,0 +1,307 @@
+namespace PrinoVex.Recovery.Edb
+{
+    using log4net;
+    using log4net.Config;
+    using Oyster.Math;
+    using PDFProcess;
+    using System;
+    using System.Collections;
+    using System.IO;
+    using PrinoVex;
+    internal class Edb2007 : EdbEngine
+    {
+        private RecoveryStatusUpdate m_evtRecoveryStatusUpdate;
+        private FileStream m_fileStream;
+        private int m_intScanThreadCount;
+        private static readonly object locker;
+        private bool m_IsAdvanceScan;
+
+        override public event RecoveryStatusUpdate RecoveryStatusUpdateEvent
+        {
+            add
+            {
+                this.m_evtRecoveryStatusUpdate += value;
+            }
+
+            remove
+            {
+                this.m_evtRecoveryStatusUpdate -= value;
+            }
+        }
+
+        /// <summary>
+        /// Builds an engine for the multi-threaded advance scan. The Init methods then hand the
+        /// work to ProcessAdvanceScan instead of reading the tables in order.
+        /// </summary>
+        public Edb2007(string p_strEdbPath, string p_strStmPath, int p_intScanThreadCount)
+        {
+            this.m_fileStream = null;
+            this.m_intScanThreadCount = 0;
+            this.m_IsAdvanceScan = false;
+            // The .edb path is stored in a static field that the table readers and EdbHelper read
+            // later. A second Edb2007 built in the same process replaces the path for all
+            // instances.
+            EdbEngine.m_strEdbPath = p_strEdbPath;
+            // FileShare.Read lets other readers open the damaged file at the same time but refuses
+            // any writer while this stream is open.
+            this.m_fileStream = new FileStream(p_strEdbPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+            this.m_intScanThreadCount = p_intScanThreadCount;
+            this.m_IsAdvanceScan = true;
+            // Advance-scan mode and the thread count are written to static fields of EdbEngine, so
+            // they apply to every engine in the process, not only to this instance.
+            EdbEngine.g_bIsAdvanceScan = true;
+            EdbEngine.g_intNoOfThreads = p_intScanThreadCount;
+            // Null and empty both mean no path was given, and the .stm path is then derived from
+            // the .edb path.
+            if ((p_strStmPath != "") && (p_strStmPath != null))
+            {
+                Stm.strStmPath = p_strStmPath;
+            }
+            else
+            {
+                string directoryName = Path.GetDirectoryName(p_strEdbPath);
+                string fileName = Path.GetFileName(p_strEdbPath);
+                // The ".stm" path is derived by text replacement, so "store.edb" in "D:\data"
+                // becomes "D:\data\store.stm". Replace is case-sensitive: "STORE.EDB" keeps its
+                // name and the path then points back at the .edb file.
+                fileName = fileName.Replace(".edb", ".stm");
+                Stm.strStmPath = directoryName + @"\" + fileName;
+            }
+            XmlConfigurator.Configure();
+        }
+
+        /// <summary>
+        /// Builds an engine for the ordinary single-threaded scan, which reads the catalog, then
+        /// the mailbox table, then the folder table.
+        /// </summary>
+        public Edb2007(string p_strEdbPath, string p_strStmPath)
+        {
+            this.m_fileStream = null;
+            this.m_intScanThreadCount = 0;
+            this.m_IsAdvanceScan = false;
+            EdbEngine.m_strEdbPath = p_strEdbPath;
+            this.m_fileStream = new FileStream(p_strEdbPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+            this.m_IsAdvanceScan = false;
+            this.m_intScanThreadCount = 1;
+            if ((p_strStmPath != "") && (p_strStmPath != null))
+            {
+                Stm.strStmPath = p_strStmPath;
+            }
+            else
+            {
+                string directoryName = Path.GetDirectoryName(p_strEdbPath);
+                string fileName = Path.GetFileName(p_strEdbPath);
+                fileName = fileName.Replace(".edb", ".stm");
+                Stm.strStmPath = directoryName + @"\" + fileName;
+            }
+            XmlConfigurator.Configure();
+        }
+
+        public Edb2007()
+        {
+            this.m_fileStream = null;
+            this.m_intScanThreadCount = 0;
+            this.m_IsAdvanceScan = false;
+              XmlConfigurator.Configure();
+        }
+
+        /// <summary>
+        /// Prepares a private mailbox store. Progress is reported at 20, 40, 60 and 100 percent.
+        /// </summary>
+        public override bool InitPrivateStore()
+        {
+            bool flag = false;
+            ArrayList list = new ArrayList();
+            IntX x = (IntX)0;
+            EdbEngine.isPublicFolderScan = false;
+            if (this.m_IsAdvanceScan)
+            {
+                this.m_objHelper.updateScanStatus += new EdbHelper.ScanStatusUpdateHandler(this.EdbEngine_UpdateScanStatus);
+                // Handlers are added on every call and never removed, so calling this method twice
+                // on one instance forwards each progress message twice.
+                base.RecoveryStatusUpdateEvent += new RecoveryStatusUpdate(this.EdbEngine_UpdateScanStatus);
+                if (this.m_objHelper.ProcessAdvanceScan(false))
+                {
+                    flag = true;
+                }
+                else
+                {
+                    flag = false;
+                }
+            }
+            else
+            {
+                try
+                {
+                if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("File header read complete", 20);
+                    }
+                    EdbTable table1 = new EdbTable();
+                    table1.m_strTableName = "MSysObjects";
+                    // The catalog is read first from root page 4. Reading it fills m_hshTabNameMap
+                    // and m_hshEDBTable, and the Mailbox and Folders lookups below depend on both.
+                    table1.m_i32RootPgNo = 4;
+                    table1.ReadTable(true);
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("Catalog read complete", 40);
+                    }
+
+                    // A missing name is fatal. A name that is present but has no table entry is
+                    // skipped without error, and the scan still reports success.
+                    if (EdbTable.m_hshTabNameMap.ContainsKey("Mailbox"))
+                    {
+                        int num2 = (int)EdbTable.m_hshTabNameMap["Mailbox"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(num2))
+                        {
+                            EdbTable table2 = (EdbTable)EdbTable.m_hshEDBTable[num2];
+                            table2.ReadTable(true);
+                        }
+                    }
+                    else
+                    {
+                        throw new EdbException(0xe0000033, "Could find Mailbox repository");
+                    }
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("Mailbox repository read complete", 60);
+                    }
+                    if (EdbTable.m_hshTabNameMap.ContainsKey("Folders"))
+                    {
+                        int num3 = (int)EdbTable.m_hshTabNameMap["Folders"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(num3))
+                        {
+                            EdbTable table3 = (EdbTable)EdbTable.m_hshEDBTable[num3];
+                            table3.ReadTable(true);
+                        }
+                    }
+                    else
+                    {
+                        throw new EdbException(0xe0000065, "Could find Folder repository");
+                    }
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("Folder repository read complete.", 100);
+                    }
+                    flag = true;
+                }
+                catch (EdbException exception)
+                {
+                    // Rethrowing builds a new EdbException from the code and message only, so the
+                    // caller sees the same error code but loses the original stack trace.
+                    throw new EdbException(exception.m_uintErrorCode, exception.m_strErrorMsg);
+                }
+                catch (Exception exception2)
+                {
+                    // Any other failure is logged and swallowed, so the method returns false
+                    // rather than throwing; the caller must check the return value.
+                    EdbEngine.m_objLogFile.Error(exception2.Message);
+                    EdbEngine.m_objLogFile.Error(exception2.StackTrace.ToString());
+                }
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Forwards progress from the helper and the base event to this engine's subscribers.
+        /// Exceptions thrown by subscribers are discarded so that they cannot stop the scan.
+        /// </summary>
+        internal void EdbEngine_UpdateScanStatus(string p_strMessage, int p_intPer)
+        {
+            try
+            {
+                if (this.m_evtRecoveryStatusUpdate != null)
+                {
+                    this.m_evtRecoveryStatusUpdate(p_strMessage, p_intPer);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Prepares a public folder store. Unlike the private store, there is no mailbox table
+        /// here, so progress goes straight from 40 to 100 percent.
+        /// </summary>
+        public override bool InitPublicStore()
+        {
+            bool flag = false;
+            ArrayList list = new ArrayList();
+            IntX x = (IntX)0;
+            EDBPublicFolder folder = new EDBPublicFolder();
+            // Slot 0 is filled with an empty folder object before any scan, so the folder table
+            // always has an entry at key 0.
+            EDBPublicFolder.hshEDBPublicFolder[0] = folder;
+            EdbEngine.isPublicFolderScan = true;
+            if (this.m_IsAdvanceScan)
+            {
+                this.m_objHelper.updateScanStatus += new EdbHelper.ScanStatusUpdateHandler(this.EdbEngine_UpdateScanStatus);
+                base.RecoveryStatusUpdateEvent += new RecoveryStatusUpdate(this.EdbEngine_UpdateScanStatus);
+                if (this.m_objHelper.ProcessAdvanceScan(true))
+                {
+                    flag = true;
+                }
+                else
+                {
+                    flag = false;
+                }
+            }
+            else
+            {
+                try
+                {
+                    // Only the public-store path reads the file header here, yet the private-store
+                    // path still reports "File header read complete".
+                    EdbHelper.ReadFileHeader(EdbEngine.m_strEdbPath);
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("File header read complete", 20);
+                    }
+                    EdbTable table1 = new EdbTable();
+                    table1.m_strTableName = "MSysObjects";
+                    table1.m_i32RootPgNo = 4;
+                    table1.ReadTable(true);
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("Catalog read complete", 40);
+                    }
+                    if (EdbTable.m_hshTabNameMap.ContainsKey("Folders"))
+                    {
+                        int num2 = (int)EdbTable.m_hshTabNameMap["Folders"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(num2))
+                        {
+                            EdbTable table2 = (EdbTable)EdbTable.m_hshEDBTable[num2];
+                            table2.ReadTable(true);
+                        }
+                    }
+                    else
+                    {
+                        throw new EdbException(0xe0000065, "Could find Folder repository");
+                    }
+                    if (this.m_evtRecoveryStatusUpdate != null)
+                    {
+                        this.m_evtRecoveryStatusUpdate("Folder repository read complete.", 100);
+                    }
+                    flag = true;
+                }
+                catch (EdbException exception)
+                {
+                    throw new EdbException(exception.m_uintErrorCode, exception.m_strErrorMsg);
+                }
+                catch (Exception exception2)
+                {
+                    EdbEngine.m_objLogFile.Error(exception2.Message);
+                    EdbEngine.m_objLogFile.Error(exception2.StackTrace.ToString());
+                }
+            }
+            return flag;
+        }
+
+        static Edb2007()
+        {
+            Edb2007.locker = new object();
+        }
+    }
+}
