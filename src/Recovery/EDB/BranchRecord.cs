@@ -1,4 +1,3 @@
-using PrinoVex.AdodbAccess;
 namespace PrinoVex.Recovery.Edb
 {
     /// <summary>

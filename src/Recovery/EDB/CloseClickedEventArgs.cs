@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ExchangeEDB;
 using log4net;
 using log4net.Appender;
 using log4net.Config;
@@ -9,11 +8,8 @@ using log4net.Repository.Hierarchy;
 using log4net.Util;
 using Microsoft.Win32;
 using PrinoVex.Gadgets;
-using PrinoVex.HtmlControl;
-using PrinoVex.MapiGadgets;
 using PrinoVex.IExporter;
 
-using Redemption;
 using Oyster.Math;
 using Chilkat;
 

@@ -3,7 +3,6 @@ namespace PrinoVex.Recovery.Edb
     using log4net;
     using log4net.Config;
     using Oyster.Math;
-    using PDFProcess;
     using System;
     using System.Collections;
     using System.IO;

@@ -8,9 +8,6 @@ using System.IO;
 
 namespace PrinoVex.Recovery.Edb
 {
-    using PdfSharp.Pdf.IO;
-    using PdfSharp.Pdf;
-    using PrinoVex.Recovery.EdbMapi;
 
     /// <summary>
     /// Engine for one database file. Each path-taking constructor opens the file read-only and sets

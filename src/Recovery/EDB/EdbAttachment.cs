@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
-using PrinoVex.AdodbAccess;
 
 namespace PrinoVex.Recovery.Edb
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
-using Oyster.IO;
-using PrinoVex.Recovery.Mail;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Data;
 using System.IO;
 using System.Reflection;
-using Redemption;
 namespace PrinoVex.Recovery.EdbExportLib
 {
     class EDBPDFMapper

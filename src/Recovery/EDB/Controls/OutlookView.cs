@@ -11,7 +11,6 @@ using PrinoVex.UIFramework;
 using System.Windows.Forms;
 using FarsiLibrary.Win;
 using PrinoVex.Recovery.Edb;
-using PrinoVex.Recovery.Edb.Controls;
 using PrinoVex.Recovery.EDB.Presentation;
 using System.ComponentModel;
 

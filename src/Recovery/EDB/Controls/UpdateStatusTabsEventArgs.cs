@@ -1,4 +1,3 @@
-using PrinoVex.Recovery.EDB.Global.TranslationResources;
 using System;
 using System.Drawing;
 using System.Linq;
