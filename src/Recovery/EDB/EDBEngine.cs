@@ -225,7 +225,7 @@ namespace PrinoVex.Recovery.Edb
         /// <param name="p_hshTableIDs"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool AddToCollection(int p_intPageNumber, int p_intFDPNo, IntX p_ixFinalKey, ref Hashtable p_hshTableIDs)
+        internal static bool AddToCollection(int p_intPageNumber, int p_intFDPNo, IntX p_ixFinalKey, ref Hashtable p_hshTableIDs)
         {
             bool l_bolRetVal = false;
             LeafNodeDictionaryCollection<IntX, int> l_objLeafCollection = null;

@@ -382,6 +382,15 @@ namespace PrinoVex.Recovery.Edb
         }
     }
     /// <summary>
+    /// One fragment of a value held in the STM file: its size and its offset in that file.
+    /// </summary>
+    internal struct F6659Fragment
+    {
+        internal ulong ui64FragmentSize;
+        internal ulong ui64FragmentOffset;
+    }
+
+    /// <summary>
     /// Fragment list parsed from a hex-encoded column value. The layout is a 24-byte header
     /// followed by 24-byte entries: size, offset, then 8 bytes that are skipped.
     /// </summary>

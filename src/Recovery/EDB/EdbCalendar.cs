@@ -295,7 +295,7 @@ namespace PrinoVex.Recovery.Edb
         /// byte. For example, "0x1A2B" gives {0x1A, 0x2B}. A trailing odd digit is dropped. A
         /// non-hex pair throws FormatException to the caller.
         /// </summary>
-        private static void ParseHexString(string text, out byte[] byteArray)
+        internal static void ParseHexString(string text, out byte[] byteArray)
         {
             byteArray = null;
 
@@ -331,7 +331,7 @@ namespace PrinoVex.Recovery.Edb
         /// leaves -1. It returns true only when the last step matches. It replaces lPosfound with a
         /// new array and moves the stream position.
         /// </summary>
-        static bool searchSpecifiedChars(ref Stream p_memStrm, ref BinaryReader p_binRead, ref SearchCriteria p_searchParam)
+        internal static bool searchSpecifiedChars(ref Stream p_memStrm, ref BinaryReader p_binRead, ref SearchCriteria p_searchParam)
         {
             bool IsTrue = false;
             if ((p_memStrm == null) && (p_binRead == null) && (p_searchParam.bResetPos == null) && (p_searchParam.i16charsTosearch == null) && (p_searchParam.bsearchDir == null) && (p_searchParam.bIsUnicodeChar == null) && ((p_searchParam.i16charsTosearch.Length != p_searchParam.bsearchDir.Length) && (p_searchParam.bsearchDir.Length != p_searchParam.bIsUnicodeChar.Length) && (p_searchParam.bIsUnicodeChar.Length != p_searchParam.bResetPos.Length)))

@@ -1064,7 +1064,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         /// <param name="p_InBufferArr">The comrpessed chunk</param>
         /// <param name="p_StrValue">Returns rtf of the chunk</param>
-        private bool LzfuDecoderVersion2(byte[] p_InBufferArr, out string p_StrValue)
+        internal static bool LzfuDecoderVersion2(byte[] p_InBufferArr, out string p_StrValue)
         {
             p_StrValue = null;
             const string prebuf =

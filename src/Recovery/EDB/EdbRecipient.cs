@@ -54,7 +54,7 @@ namespace PrinoVex.Recovery.Edb
                 byte[] l_bytBin = EdbHelper.HexStringToByteArray(p_strBinData);
                 if (l_bytBin != null)
                 {
-                    Kernel32.ExtractRecipients(ref l_bytBin, out l_objTo, out l_objCC, out l_objBCC);
+                    EdbRecipientReader.ExtractRecipients(ref l_bytBin, out l_objTo, out l_objCC, out l_objBCC);
 
                     if ((l_objTo != null) && (l_objTo.Count != 0))
                         p_objTo = (PrinoVex.Recovery.Edb.EdbRecipient[])l_objTo.ToArray(typeof(PrinoVex.Recovery.Edb.EdbRecipient));

@@ -2175,9 +2175,9 @@ namespace PrinoVex.Recovery.Edb
                 else
                     strData = "Unknown";
 
-                // The result is a hex string for binary data, so half its length is the byte count
-                // that moves the next chunk key forward.
-                p_intRecSize = strData.Length / 2;
+                // The byte count moves the next chunk key forward: half the hex length for binary
+                // data, the chunk's own length for text.
+                p_intRecSize = p_strColtype.EndsWith("Binary") ? strData.Length / 2 : btCommonKeyPrefix.Length;
             }
             catch (Exception ex)
             {
@@ -2584,7 +2584,7 @@ namespace PrinoVex.Recovery.Edb
             p_strData = "";
             p_intLongValSize = 0;
 
-            EdbPage objEdbPg = null;
+            EdbPage objEdbPg = new EdbPage();
             int i32TagSize = 4;
             int i32Count = 0;
             short i16TagFlg = 0;
