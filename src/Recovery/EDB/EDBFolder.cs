@@ -247,7 +247,9 @@ namespace PrinoVex.Recovery.Edb
                     }
 
                     blResult = EdbTable.FindRecord(strMessageTab, p_strMessageIndex, ref msgParam, ref strMsgClassFilter);
-                    if (blResult && EdbMessage.m_hshMessageMap.Contains(p_strMessageIndex))
+                    // Only a path counts; the marker left by a row that made no message is a failure.
+                    blResult = blResult && EdbMessage.m_hshMessageMap[p_strMessageIndex] is string;
+                    if (blResult)
                     {
                         p_strEmlPath = (string)EdbMessage.m_hshMessageMap[p_strMessageIndex];
                     }                   
@@ -328,7 +330,9 @@ namespace PrinoVex.Recovery.Edb
                     blResult = EdbTable.FindRecord(strMessageTab, p_strMessageIndex, ref msgParam, ref strMsgClassFilter);
 
 
-                    if (blResult && EdbMessage.m_hshMessageMap.Contains(p_strMessageIndex))
+                    // Only a message counts; the marker left by a row that made no message is a failure.
+                    blResult = blResult && EdbMessage.m_hshMessageMap[p_strMessageIndex] is EdbMessage;
+                    if (blResult)
                     {
                         p_objEdbMsg = (EdbMessage)EdbMessage.m_hshMessageMap[p_strMessageIndex];
                         // View-table properties are applied only when a matching row was found

@@ -145,7 +145,7 @@ namespace PrinoVex.Recovery.Edb
         /// <returns>if success true otherwise false</returns>
         public override bool InitPrivateStore()
         {
-            bool bResult = true;
+            bool bResult = false;
             ArrayList arrFolderNames = new ArrayList();
             // arrFolderNames and iFolderID are not read anywhere in this method.
             IntX iFolderID = (IntX)0;
@@ -252,8 +252,8 @@ namespace PrinoVex.Recovery.Edb
             }
             catch (Exception ex)
             {
-                // Any other exception is only logged and bResult keeps its initial true, so the
-                // caller sees success.
+                // Any other exception is only logged and bResult keeps its initial false, so the
+                // caller sees the failure.
                 EdbEngine.m_objLogFile.Error(ex.Message);
                 EdbEngine.m_objLogFile.Error(ex.StackTrace.ToString());
             }
@@ -285,8 +285,8 @@ namespace PrinoVex.Recovery.Edb
         /// <returns>if success true otherwise false</returns>
         public override bool InitPublicStore()
         {
-            // Unlike the private store, this starts false, so an exception caught below and only
-            // logged makes the method return false.
+            // This starts false, so an exception caught below and only logged makes the method
+            // return false.
             bool bResult = false;
             ArrayList arrFolderNames = new ArrayList();
             IntX iFolderID = (IntX)0;

@@ -254,12 +254,12 @@ namespace PrinoVex.Recovery.Edb
                             this.strType="IPM.Note";
                         }
                         blnRetVal = EdbTable.FindRecord(p_strAttachmentTable, p_strId, ref objMsgParam,ref this.strType);
-                        if (blnRetVal == true && (EdbMessage.m_hshMessageMap.Contains(p_strId) == true))
+                        blnRetVal = blnRetVal && EdbMessage.m_hshMessageMap[p_strId] is EdbMessage;
+                        if (blnRetVal)
                         {
                             p_objMsg = (EdbMessage)EdbMessage.m_hshMessageMap[p_strId];
-                            EdbMessage.m_hshMessageMap.Remove(p_strId);
-                            blnRetVal = true;
                         }
+                        EdbMessage.m_hshMessageMap.Remove(p_strId);
                     }
                     catch (Exception)
                     {

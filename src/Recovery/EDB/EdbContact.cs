@@ -2485,7 +2485,7 @@ namespace PrinoVex.Recovery.Edb
                 dtRow["Company"] = Companies;
                 dtRow["Profession"] = strProfession;
                 dtRow["Id"] = strContactId;
-                dtRow["Folder Id"] = strContactId;
+                dtRow["Folder Id"] = strFolderId;
                 if (strDate != null)
                     dtRow["Date"] = strDate;
                 dtRow["Type"] = strType;

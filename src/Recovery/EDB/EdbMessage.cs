@@ -373,9 +373,8 @@ namespace PrinoVex.Recovery.Edb
                                     strMessageIndexId = f_objVal[0].ToString();
                                     break;
                                 case "Be1b":
-                                    // Only the exact lowercase string "true" sets the attachment
-                                    // flag. Any other text, including "True", clears it.
-                                    if ((f_objVal[0].ToString()) == "true")
+                                    // A fixed Bit column reads "true", a tagged one "True".
+                                    if (string.Equals(f_objVal[0].ToString(), "true", StringComparison.OrdinalIgnoreCase))
                                     {
                                         boolHasAttachment = true;
                                     }
@@ -1071,7 +1070,7 @@ namespace PrinoVex.Recovery.Edb
                 "{\\rtf1\\ansi\\mac\\deff0\\deftab720{\\fonttbl;}" +
                 "{\\f0\\fnil \\froman \\fswiss \\fmodern \\fscript \\fdecor MS Sans SerifSymbolArial" +
                 "Times New RomanCourier" +
-                "{\\colortbl\\red0\\green0\\blue0\n\r\\par \\pard\\plain\\f0\\fs20\\b\\i\\u\\tab\\tx";
+                "{\\colortbl\\red0\\green0\\blue0\r\n\\par \\pard\\plain\\f0\\fs20\\b\\i\\u\\tab\\tx";
 
             MemoryStream stream = new MemoryStream(p_InBufferArr);
             BinaryReader reader = new BinaryReader(stream);

@@ -156,7 +156,7 @@ namespace PrinoVex.Recovery.Edb
                     {
                         EdbEngine.m_objLogFile.Debug("L3705 present");
                         arlValues = (ArrayList)p_dictColVal["L3705"];
-                        EdbEngine.m_objLogFile.Debug("L3705 Value " + arlValues[0].ToString());
+                        EdbEngine.m_objLogFile.Debug("L3705 Value " + arlValues[0]);
                         if (arlValues[0] != null && arlValues[0].ToString() == "1" &&
                             EdbFileHeader.m_intPageSize == 32 * 1024)
                         {
@@ -949,8 +949,8 @@ namespace PrinoVex.Recovery.Edb
                 {
                     objEdbTable.m_strTableName = str1Arr[0];
                     // The template table name is the third variable value and exists only when the
-                    // row has at least 3 variable columns.
-                    if (i16Size >= 3)
+                    // row has at least 3 variable columns and it is not empty.
+                    if (i16Size >= 3 && str1Arr[2] != "")
                     {
                         objEdbTable.m_strTemplateTabName = str1Arr[2];
                     }
@@ -1322,11 +1322,11 @@ namespace PrinoVex.Recovery.Edb
                                 strValues[iColIdx] = i64ColVal.ToString();
                                 break;
                             case "JET_coltypIEEESingle":
-                                float fColVal = objBinRead1.ReadInt32();
+                                float fColVal = objBinRead1.ReadSingle();
                                 strValues[iColIdx] = fColVal.ToString();
                                 break;
                             case "JET_coltypIEEEDouble":
-                                double dColValIEEE = objBinRead1.ReadInt64();
+                                double dColValIEEE = objBinRead1.ReadDouble();
                                 strValues[iColIdx] = dColValIEEE.ToString();
                                 break;
                             case "JET_coltypDateTime":
@@ -1564,8 +1564,8 @@ namespace PrinoVex.Recovery.Edb
                             //Long value, the data holds the key of the long value record.
                             ulong u64PageKey = BitConverter.ToUInt32(btValue, 0);
                             // For these tables long values are gathered only when a MsgParam is
-                            // set and not marked partial. Otherwise strValue keeps the value from
-                            // the previous tag.
+                            // set and not marked partial. Otherwise the column gets no value.
+                            strValue = "";
                             if (m_strTableName == "1-23" || m_strTableName == "1-24")
                             {
                                 if (m_objParam != null && !m_objParam.boolIsPartial)
@@ -1738,10 +1738,14 @@ namespace PrinoVex.Recovery.Edb
                          v_objColumn.m_strColType == "JET_coltypLongText" ||
                          v_objColumn.m_strColType == "JET_coltypSLV")
                     {
+                        p_objBinRead.ReadBytes(ui16VarUsageArr[i32ColIdx]);
                         functionReturnValue[i32ColIdx] = v_objColumn.m_strColType + " datain Variable length section";
                     }
                     else
+                    {
+                        p_objBinRead.ReadBytes(ui16VarUsageArr[i32ColIdx]);
                         functionReturnValue[i32ColIdx] = "Unknown";
+                    }
 
                     i32ColIdx++;
                 }

@@ -35,6 +35,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
             internal string Name, Template;
             internal int ObjId, Root, LvObjId, LvRoot;
             internal List<Column> Columns = new List<Column>();
+            internal List<Tuple<byte[], Dictionary<string, object>, int>> Values = new List<Tuple<byte[], Dictionary<string, object>, int>>();
             internal List<KeyValuePair<byte[], byte[]>> Rows = new List<KeyValuePair<byte[], byte[]>>();
             internal List<KeyValuePair<byte[], byte[]>> LvRows = new List<KeyValuePair<byte[], byte[]>>();
             internal int ExtraVarColumns;
@@ -83,26 +84,25 @@ namespace PrinoVex.Recovery.Tests.Helpers
             }
         }
 
-        private Table Find(string p_strName)
+        internal Table Find(string p_strName)
         {
             return m_lstTables.First(t => t.Name == p_strName);
         }
 
         /// <summary>
         /// Adds a row to a table; values by column name (int, long, bool, double, float, byte[],
-        /// string, Lv). Columns come from the table's template when it has one.
+        /// string, Lv). Columns come from the table's template when it has one; only the fixed
+        /// columns up to p_intLastFixed are written when it is given.
         /// </summary>
-        internal void AddRow(string p_strTable, byte[] p_btKey, Dictionary<string, object> p_dicValues)
+        internal void AddRow(string p_strTable, byte[] p_btKey, Dictionary<string, object> p_dicValues, int p_intLastFixed = 127)
         {
-            Table l_objTable = Find(p_strTable);
-            List<Column> l_lstCols = l_objTable.Template != null ? Find(l_objTable.Template).Columns : l_objTable.Columns;
-            l_objTable.Rows.Add(new KeyValuePair<byte[], byte[]>(p_btKey, EncodeData(l_objTable, l_lstCols, p_dicValues)));
+            Find(p_strTable).Values.Add(Tuple.Create(p_btKey, p_dicValues, p_intLastFixed));
         }
 
-        private byte[] EncodeData(Table p_objTable, List<Column> p_lstCols, Dictionary<string, object> p_dicValues)
+        private byte[] EncodeData(Table p_objTable, List<Column> p_lstCols, Dictionary<string, object> p_dicValues, int p_intLastFixed)
         {
             MemoryStream l_objFixed = new MemoryStream(), l_objVar = new MemoryStream(), l_objTagged = new MemoryStream();
-            List<Column> l_lstFixed = p_lstCols.Where(c => c.Id < 128).OrderBy(c => c.Id).ToList();
+            List<Column> l_lstFixed = p_lstCols.Where(c => c.Id <= p_intLastFixed).OrderBy(c => c.Id).ToList();
             List<Column> l_lstVar = p_lstCols.Where(c => c.Id >= 128 && c.Id < 256).OrderBy(c => c.Id).ToList();
             List<Column> l_lstTagged = p_lstCols.Where(c => c.Id >= 256 && p_dicValues.ContainsKey(c.Name)).OrderBy(c => c.Id).ToList();
             foreach (Column l_objCol in l_lstFixed)
@@ -227,6 +227,12 @@ namespace PrinoVex.Recovery.Tests.Helpers
             for (int i = 0; i < 5; i++)
             {
                 m_lstPages.Add(null);
+            }
+            foreach (Table l_objTable in m_lstTables)
+            {
+                List<Column> l_lstCols = l_objTable.Template != null ? Find(l_objTable.Template).Columns : l_objTable.Columns;
+                foreach (Tuple<byte[], Dictionary<string, object>, int> l_objRow in l_objTable.Values)
+                    l_objTable.Rows.Add(new KeyValuePair<byte[], byte[]>(l_objRow.Item1, EncodeData(l_objTable, l_lstCols, l_objRow.Item2, l_objRow.Item3)));
             }
             foreach (Table l_objTable in m_lstTables)
             {

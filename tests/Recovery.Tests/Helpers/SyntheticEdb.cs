@@ -130,7 +130,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
             if (!l_blLarge)
             {
                 l_objEdb.AddTable("1-23", null, 1, "Q3f88", E.Binary, 2, "L3705", E.Long, 3, "Te06", E.Currency,
-                    256, "S3707", E.Text, 257, "S3703", E.Text, 258, "N3701", E.LongBinary, 259, "S3712", E.Text);
+                    256, "S3707", E.Text, 257, "S3703", E.Text, 258, "N3702", E.Binary, 259, "N3701", E.LongBinary, 260, "S3712", E.Text);
             }
             int l_intSeq = 0;
             Func<byte[]> l_objKey = () => new byte[] { 0x7F }.Concat(E.BigEndian((uint)++l_intSeq)).ToArray();
@@ -181,7 +181,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
                         "N3701", new E.Lv(AttachmentData)));
                 else
                     l_objEdb.AddRow("1-23", l_objItemKey(AttachmentId), Row("Q3f88", Id(AttachmentId), "L3705", 1, "S3707", "report.bin", "S3703", ".bin",
-                        "N3701", new E.Lv(AttachmentData)));
+                        "N3702", new byte[] { 0x2A, 0x86 }, "N3701", new E.Lv(AttachmentData)));
                 l_objItem(InboxId, RtfMailId, Row("S1a", "IPM.Note", "Se1d", "Rich text only", "S42", "Dave Rtf", "N1009", LzfuLiterals(RtfText)));
                 l_objItem(ContactsId, ContactId, Row("S1a", "IPM.Contact", "Se1d", "Erin Contact", "S3a06", "Erin", "S3a11", "Contact",
                     "S81ae", "erin@example.com", "S3a16", "Example Corp", "S3001", "Contact, Erin"));
