@@ -101,7 +101,7 @@ namespace PrinoVex.Recovery.Tests
         [Fact]
         public void TaggedBitColumn_SetsHasAttachment()
         {
-            string l_strPath = SyntheticEdb.Create(8192, false, w => w.Find("FolderTemplate").Columns.Single(c => c.Name == "Be1b").Id = 273);
+            string l_strPath = SyntheticEdb.Create(8192, false, w => w.Find("FolderTemplate").Columns.Single(c => c.Name == "Be1b").Id = 300);
             DataTable l_dtabInbox = Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId).GetFolderItems();
             Assert.Equal("True", l_dtabInbox.Select("Id = '" + SyntheticEdb.MailId + "'")[0]["Has Attachment"]);
         }

@@ -176,7 +176,11 @@ namespace PrinoVex.Recovery.Edb
                 }
 
                 if (p_objMessage.From != null)
+                {
                     eml.From = p_objMessage.From.strName;
+                    if (!string.IsNullOrEmpty(p_objMessage.From.strEmail))
+                        eml.FromAddress = p_objMessage.From.strEmail;
+                }
                 // Any exception is logged at debug level and the method returns false, so callers
                 // see only a failed save.
                 res = eml.SaveEml(p_strEmlPath);

@@ -551,12 +551,7 @@ namespace PrinoVex.Recovery.Edb
                             }
                         }
                     }
-                    // The temporary mail file is removed once its contents have been copied into
-                    // this object. The returned string is still its path.
-                    if (File.Exists(strPath))
-                    {
-                        File.Delete(strPath);
-                    }
+                    // The mail file stays: its path is the message's EML.
                 }
             }
             catch (Exception e)
@@ -1042,7 +1037,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         /// <param name="p_strEmlPath">Filename of the eml</param>
         /// <returns>Returns the eml filename with full path</returns>
-        private string ConvertEdbMsgToEML(string p_strEmlPath)
+        internal string ConvertEdbMsgToEML(string p_strEmlPath)
         {
             // An empty generated path leaves the caller's name unchanged. The new path is returned
             // only when the file was created.
@@ -1376,12 +1371,14 @@ namespace PrinoVex.Recovery.Edb
                 // so each path is handed out once.
                 if (!m_hshMessageMap.Contains(p_strMessageIndex))
                 {
+                    m_hshMessageMap.Add(p_strMessageIndex, enmMessageRecoveryAs.RECOVER_AS_EML);
                     f_boolReturn = EdbTable.FindRecord("Msg", p_strMessageIndex, ref p_strTableType);
-                    if (f_boolReturn == true && m_hshMessageMap.Contains(p_strMessageIndex))
+                    f_boolReturn = f_boolReturn && m_hshMessageMap[p_strMessageIndex] is string;
+                    if (f_boolReturn)
                     {
                         p_strEmlPath = (string)m_hshMessageMap[p_strMessageIndex];
-                        m_hshMessageMap.Remove(p_strMessageIndex);
                     }
+                    m_hshMessageMap.Remove(p_strMessageIndex);
                 }
             }
             catch (Exception exp)

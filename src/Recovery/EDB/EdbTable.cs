@@ -218,7 +218,9 @@ namespace PrinoVex.Recovery.Edb
                                         }
                                         if (strKey != "" && i32IndexKey != 0)
                                         {
-                                            EdbMessage.m_hshMessageMap[strKey] = strMessageKey;
+                                            // A message not held in the STM file is written to an
+                                            // EML of its own.
+                                            EdbMessage.m_hshMessageMap[strKey] = strMessageKey != "" ? strMessageKey : objMessage.ConvertEdbMsgToEML(strMessageKey);
                                         }
                                         else
                                         {

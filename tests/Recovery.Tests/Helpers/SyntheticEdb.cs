@@ -41,11 +41,11 @@ namespace PrinoVex.Recovery.Tests.Helpers
                 1, "N67b0", E.Binary, 2, "Q6748", E.Binary, 3, "L3705", E.Long, 4, "L26", E.Long, 5, "L3fde", E.Long,
                 6, "T39", E.Currency, 7, "T6709", E.Currency, 8, "Be1b", E.Bit, 9, "Le07", E.Long, 10, "T10c3", E.Currency,
                 11, "T10c4", E.Currency, 12, "T803d", E.Currency, 13, "T803e", E.Currency, 14, "T811e", E.Currency,
-                15, "T811f", E.Currency, 16, "Q674a", E.Binary, 17, "D8121", E.Double,
+                15, "T811f", E.Currency, 16, "Q674a", E.Binary, 17, "D8121", E.Double, 18, "T836e", E.Currency,
                 256, "S1a", E.Text, 257, "Se1d", E.Text, 258, "S42", E.Text, 259, "S4031", E.Text, 260, "S70", E.Text,
                 261, "S1000", E.LongText, 262, "N1009", E.LongBinary, 263, "N67b3", E.LongBinary, 264, "N67b4", E.LongBinary,
                 265, "N67b6", E.LongBinary, 266, "S3a06", E.Text, 267, "S3a11", E.Text, 268, "S81ae", E.Text,
-                269, "S3001", E.Text, 270, "S3703", E.Text, 271, "N3701", E.LongBinary, 272, "S3a16", E.Text };
+                269, "S3001", E.Text, 270, "S3703", E.Text, 271, "N3701", E.LongBinary, 272, "S3a16", E.Text, 273, "F6659", E.LongBinary };
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
                 .Concat(BitConverter.GetBytes(0x75465A4C)).Concat(new byte[4]).Concat(l_btBody).ToArray();
         }
 
-        private static Dictionary<string, object> Row(params object[] p_arrNameValue)
+        internal static Dictionary<string, object> Row(params object[] p_arrNameValue)
         {
             Dictionary<string, object> l_dicRow = new Dictionary<string, object>();
             for (int i = 0; i < p_arrNameValue.Length; i += 2)
@@ -110,7 +110,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
             return l_dicRow;
         }
 
-        private static byte[] Id(string p_strHex) { return E.Hex(p_strHex); }
+        internal static byte[] Id(string p_strHex) { return E.Hex(p_strHex); }
 
         /// <summary>
         /// Writes the private store (or, with p_blPublic, the public store) for a page size.
@@ -172,7 +172,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
                 }
                 if (l_blLarge)
                     l_objEdb.AddTable("MsgHeader-1-67", "FolderTemplate");
-                l_objItem(InboxId, MailId, Row("S1a", "IPM.Note", "Se1d", "Quarterly report", "S42", "Alice Sender",
+                l_objItem(InboxId, MailId, Row("S1a", "IPM.Note", "Se1d", "Quarterly report", "S42", "Alice Sender", "T836e", SentTime,
                     "N67b6", Sender("Alice Sender", "alice@example.com"),
                     "N67b4", Recipients(1, "Bob To", "bob@example.com", 2, "Carol Cc", "carol@example.com"),
                     "S1000", new E.Lv(LongBody), "N67b3", Id(AttachmentId + "00000000")));
