@@ -418,11 +418,10 @@ namespace PrinoVex.Recovery.EDB.Controls
             t.IsAdvanceScan = p_IsAdvanceScane;
             this.initDataTable();
             folderTree.ImageList = imageList_Tree;
-            // The scan starts before IsPublicStore is set on the next line; loadEDBFile and
-            // populateTree read that flag on the worker, so the order matters for which store is
-            // initialised.
-            this.scanEdbThread.RunWorkerAsync(t);
+            // loadEDBFile and populateTree read IsPublicStore on the worker, so it is set before
+            // the scan starts.
             this.IsPublicStore = Par;
+            this.scanEdbThread.RunWorkerAsync(t);
         }
 
         public OutlookView()
@@ -442,7 +441,7 @@ namespace PrinoVex.Recovery.EDB.Controls
         private bool loadEDBFile(System.String edbFilePath, System.String stmFilePath, bool p_IsAdvanceScan)
         {
             //Creates object of the EdbEngine class
-            bool adb_MatadatasInStm = p_IsAdvanceScan;
+            bool adb_MatadatasInStm = false;
             // Throws if the setting is missing or not a number, and this line sits outside the try
             // block.
             int scanThreadCount = int.Parse(PrinoVex.UIFramework.Settings.GetSettingValue("ScanThreadCount"));
@@ -468,8 +467,8 @@ namespace PrinoVex.Recovery.EDB.Controls
                 this.objEdbEngine.RecoveryStatusUpdateEvent += new EdbEngine.RecoveryStatusUpdate(RecoveryStatusUpdateHandler);
                 EdbEngine.Charset = ConfigurationManager.Charset;
 
-                // The return value of the store init replaces the advance-scan flag and becomes
-                // the success result of the scan.
+                // The return value of the store init becomes the success result of the scan; without
+                // an engine the result stays false.
                 if (IsPublicStore)
                 {
                     adb_MatadatasInStm = objEdbEngine.InitPublicStore();
@@ -1109,9 +1108,9 @@ namespace PrinoVex.Recovery.EDB.Controls
                 {
                     userMailboxTab.MessagePreview.Visible = false;
 
-                    // With no items, the grid shows an empty table chosen by node path so only the
+                    // With no items, the grid shows an empty table chosen by folder name so only the
                     // column headers appear; unknown names get the Deleted Items layout.
-                    userMailboxTab.ItemGrid.DataSource = GetDummyDataSource(m_strSelectedNodePath);
+                    userMailboxTab.ItemGrid.DataSource = GetDummyDataSource(m_strFolderName);
                     if (m_dtabFolderItems != null)
                     {
                         m_objLogFile.Debug("item count : " + m_dtabFolderItems.Rows.Count);

@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Builds and starts the program under Mono, on Xvfb when there is no display. It runs through a
+# copy of the mono binary named after the program, so that the program's single-instance check,
+# which compares process names, sees another running copy.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+dotnet build src/Recovery/Recovery.csproj -nologo -v q >/dev/null
+dir=src/Recovery/bin/Debug/net48
+cp -f "$(command -v mono)" "$dir/EdbRecovery"
+. scripts/display.sh
+export MONO_IOMAP=all
+cd "$dir"
+exec ./EdbRecovery EdbRecovery.exe "$@"

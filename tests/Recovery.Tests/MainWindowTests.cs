@@ -1,0 +1,149 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using PrinoVex.Recovery.EDB.Controls;
+using PrinoVex.Recovery.EDB.Presentation;
+using PrinoVex.Recovery.Tests.Helpers;
+using PrinoVex.UIFramework;
+using Xunit;
+
+namespace PrinoVex.Recovery.Tests
+{
+    /// <summary>
+    /// The main window driven as a user would: pick a file, scan, browse and preview.
+    /// </summary>
+    public class MainWindowTests : EngineTestBase
+    {
+        internal const string SCAN_FAILED = "An Error was encountered while scanning the edb file.";
+
+        /// <summary>
+        /// Pumps window messages until the condition holds (or fails after 30 s).
+        /// </summary>
+        internal static void WaitFor(Func<bool> p_objCondition)
+        {
+            Stopwatch l_objWatch = Stopwatch.StartNew();
+            while (!p_objCondition())
+            {
+                Assert.True(l_objWatch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        internal static T Find<T>(Control p_objRoot) where T : Control
+        {
+            foreach (Control l_objChild in p_objRoot.Controls)
+            {
+                T l_objFound = l_objChild as T ?? Find<T>(l_objChild);
+                if (l_objFound != null)
+                    return l_objFound;
+            }
+            return null;
+        }
+
+        internal static Frmain Scan(string p_strPath, bool p_blPublic = false, string p_strExpected = Frmain.SCAN_COMPLETED)
+        {
+            Reset();
+            Frmain l_objForm = new Frmain();
+            l_objForm.Show();
+            l_objForm.m_txtEdbPath.Text = p_strPath;
+            l_objForm.m_rdoPublicStore.Checked = p_blPublic;
+            l_objForm.m_btnScan.PerformClick();
+            WaitFor(() => l_objForm.m_lblStatus.Text == p_strExpected && l_objForm.m_btnScan.Enabled);
+            return l_objForm;
+        }
+
+        private static TreeNode Node(TreeView p_objTree, params string[] p_arrPath)
+        {
+            TreeNodeCollection l_objNodes = p_objTree.Nodes[0].Nodes;
+            TreeNode l_objNode = null;
+            foreach (string l_strName in p_arrPath)
+            {
+                l_objNode = l_objNodes.Cast<TreeNode>().Single(n => n.Text == l_strName);
+                l_objNodes = l_objNode.Nodes;
+            }
+            return l_objNode;
+        }
+
+        [Fact]
+        public void Scan_BuildsTheTree_AndInboxPreviewsTheMail()
+        {
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(8192)))
+            {
+                TreeView l_objTree = l_objForm.m_objOutlookView.folderTree;
+                Assert.Equal(Environment.MachineName, l_objTree.Nodes[0].Text);
+                Assert.Equal(new[] { "Calendar", "Contacts", "Inbox", "Journal", "Notes", "Tasks" },
+                    Node(l_objTree, "Test User").Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Inbox");
+                MailBoxTab l_objTab = null;
+                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 2);
+                DataGridViewRow l_objRow = l_objTab.ItemGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)((DataRowView)r.DataBoundItem)["Id"] == SyntheticEdb.MailId);
+                l_objTab.ItemGrid.CurrentCell = l_objRow.Cells[0];
+                MSGPreview l_objPreview = (MSGPreview)l_objTab.MessagePreview;
+                WaitFor(() => l_objPreview.BodyText == SyntheticEdb.LongBody);
+                Assert.Contains("Subject: Quarterly report", l_objPreview.HeaderText);
+                Assert.Contains("bob@example.com", l_objPreview.HeaderText);
+            }
+        }
+
+        [Fact]
+        public void PublicStoreScan_BuildsThePublicFolderTree()
+        {
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(4096, true), true))
+            {
+                Assert.NotNull(Node(l_objForm.m_objOutlookView.folderTree, "Public folder", "IPM_SUBTREE", "Public Posts"));
+            }
+        }
+
+        [Fact]
+        public void Scan_OfAFileThatIsNotAnEdb_ReportsTheError()
+        {
+            string l_strPath = SyntheticEdb.NewPath();
+            System.IO.File.WriteAllBytes(l_strPath, new byte[16384]);
+            using (Frmain l_objForm = Scan(l_strPath, false, SCAN_FAILED))
+            {
+                l_objForm.m_chkAdvanceScan.Checked = true;
+                l_objForm.m_lblStatus.Text = "";
+                l_objForm.m_btnScan.PerformClick();
+                WaitFor(() => l_objForm.m_lblStatus.Text == SCAN_FAILED && l_objForm.m_btnScan.Enabled);
+            }
+        }
+
+        [Fact]
+        public void TickingAFolder_KeepsItsIdUnderTheMailbox()
+        {
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(4096)))
+            {
+                Hashtable l_hshFolders = l_objForm.m_objOutlookView.m_hshMailboxFolders;
+                TreeNode l_objInbox = Node(l_objForm.m_objOutlookView.folderTree, "Test User", "Inbox");
+                l_objInbox.Checked = false;
+                Assert.DoesNotContain(SyntheticEdb.InboxId, ((ArrayList)l_hshFolders["Test User"]).Cast<string>());
+                l_objInbox.Checked = true;
+                Assert.Contains(SyntheticEdb.InboxId, ((ArrayList)l_hshFolders["Test User"]).Cast<string>());
+            }
+        }
+    
+        [Fact]
+        public void EmptyFolder_ShowsTheColumnsOfItsFolderName()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                w.AddRow("Folders", EdbFileWriter.Hex("7F00000099"), SyntheticEdb.Row("Q6748", SyntheticEdb.Id("0100000000000107"), "Q6749", SyntheticEdb.Id(SyntheticEdb.TopId),
+                    "Q6764", SyntheticEdb.Id(SyntheticEdb.MailboxId), "S3001", "Sent Items", "S3613", "IPF.Note"));
+                w.AddTable("1-107", "FolderTemplate");
+            });
+            using (Frmain l_objForm = Scan(l_strPath))
+            {
+                TreeView l_objTree = l_objForm.m_objOutlookView.folderTree;
+                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Sent Items");
+                MailBoxTab l_objTab = null;
+                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.DataSource != null);
+                Assert.Equal(new[] { "Title", "From", "To", "Date" }, ((DataTable)l_objTab.ItemGrid.DataSource).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            }
+        }
+    }
+}
