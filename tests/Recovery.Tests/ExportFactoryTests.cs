@@ -1,14 +1,26 @@
+using System.IO;
 using PrinoVex.IExporter;
+using PrinoVex.Recovery.Tests.Helpers;
 using Xunit;
 
 namespace PrinoVex.Recovery.Tests
 {
     public class ExportFactoryTests
     {
+        /// <summary>
+        /// The factory keeps its first exporter, so both cases run in order in one test.
+        /// </summary>
         [Fact]
-        public void GetLogger_WithEmptyPath_ReturnsNull()
+        public void GetLogger_EmptyPathGivesNull_PdfLibraryGivesAConvertorThatReportsTheRefusal()
         {
             Assert.Null(ExportFactory.GetLogger(""));
+            string l_strLibrary = typeof(PrinoVex.IExporter.PDFLibrary.Mail).Assembly.Location;
+            IExport l_objExporter = ExportFactory.GetLogger(l_strLibrary);
+            Assert.Equal("MailToPDFConvertor", l_objExporter.GetType().Name);
+            string l_strEml = SyntheticEdb.NewPath(".eml"), l_strPdf = SyntheticEdb.NewPath(".pdf");
+            File.WriteAllText(l_strEml, "From: a@example.com\r\nSubject: Hello\r\n\r\nBody\r\n");
+            Assert.False(l_objExporter.SaveAs(new MailProperty { EMLPath = l_strEml }, l_strPdf));
+            Assert.False(File.Exists(l_strPdf));
         }
     }
 }

@@ -51,9 +51,10 @@ namespace PrinoVex.Recovery.EdbExportLib
                     if (iCharSetIndex != -1)
                     {
                         iCharSetIndex += strCharSet.Length;
-                        // Search starts one past the value start so an opening quote right after
-                        // "charset=" is skipped. For charset="utf-8" the index lands on the first
-                        // quote and the end is found at the closing quote.
+                        // An opening quote right after "charset=" is not part of the value. For
+                        // charset="utf-8" the value starts after it and ends at the closing quote.
+                        if (iCharSetIndex < strMailBody.Length && strMailBody[iCharSetIndex] == '"')
+                            iCharSetIndex++;
                         iCharSetEndIndex = strMailBody.IndexOf("\"", iCharSetIndex + 1);
                         if (iCharSetEndIndex == -1)
                             iCharSetEndIndex = strMailBody.IndexOf(";", iCharSetIndex + 1);
@@ -282,10 +283,9 @@ namespace PrinoVex.Recovery.EdbExportLib
                         {
                             if (objEdbAttachment.m_btAttachmentData != null || objEdbAttachment.IsEmbedded)
                             {
-                                // Since no name holds all three extensions, this test is true for
-                                // every non-null file name. A null name throws and skips the rest
-                                // of the item through the outer catch.
-                                if (!objEdbAttachment.m_strAttachmentFileName.Contains(".vxd") || !objEdbAttachment.m_strAttachmentFileName.Contains(".sys") || !objEdbAttachment.m_strAttachmentFileName.Contains(".lib"))
+                                // .vxd, .sys and .lib files are left out. A null name throws and
+                                // skips the rest of the item through the outer catch.
+                                if (!objEdbAttachment.m_strAttachmentFileName.Contains(".vxd") && !objEdbAttachment.m_strAttachmentFileName.Contains(".sys") && !objEdbAttachment.m_strAttachmentFileName.Contains(".lib"))
                                 {
 
                                     try
@@ -333,11 +333,10 @@ namespace PrinoVex.Recovery.EdbExportLib
                             }
                         }
                     }
-                    // The body is written out only when there are attachments. An HTML body with
-                    // "<img " tags but no attachments is never assigned.
-                    if (isHtmlInsideRtf)
-                        p_objMail.HTMLBody = strHtmlPage;
                 }
+                // An HTML body with "<img " tags is set once its cid values are rewritten.
+                if (isHtmlInsideRtf)
+                    p_objMail.HTMLBody = strHtmlPage;
                 if (p_objPDFConvert.SavePDF(p_objMail, p_strDestPath))
                     _status = true;
                 else
@@ -574,7 +573,7 @@ namespace PrinoVex.Recovery.EdbExportLib
                         {
                             if (objEdbAttachment.m_btAttachmentData != null || objEdbAttachment.IsEmbedded)
                             {
-                                if (!objEdbAttachment.m_strAttachmentFileName.Contains(".vxd") || !objEdbAttachment.m_strAttachmentFileName.Contains(".sys") || !objEdbAttachment.m_strAttachmentFileName.Contains(".lib"))
+                                if (!objEdbAttachment.m_strAttachmentFileName.Contains(".vxd") && !objEdbAttachment.m_strAttachmentFileName.Contains(".sys") && !objEdbAttachment.m_strAttachmentFileName.Contains(".lib"))
                                 {
                                     try
                                     {

@@ -45,7 +45,7 @@ namespace PrinoVex.Recovery.Tests.Helpers
                 256, "S1a", E.Text, 257, "Se1d", E.Text, 258, "S42", E.Text, 259, "S4031", E.Text, 260, "S70", E.Text,
                 261, "S1000", E.LongText, 262, "N1009", E.LongBinary, 263, "N67b3", E.LongBinary, 264, "N67b4", E.LongBinary,
                 265, "N67b6", E.LongBinary, 266, "S3a06", E.Text, 267, "S3a11", E.Text, 268, "S81ae", E.Text,
-                269, "S3001", E.Text, 270, "S3703", E.Text, 271, "N3701", E.LongBinary, 272, "S3a16", E.Text, 273, "F6659", E.LongBinary };
+                269, "S3001", E.Text, 270, "S3703", E.Text, 271, "N3701", E.LongBinary, 272, "S3a16", E.Text, 273, "F6659", E.LongBinary, 274, "N1013", E.LongBinary };
         }
 
         /// <summary>

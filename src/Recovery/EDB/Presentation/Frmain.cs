@@ -1,8 +1,13 @@
 using System;
+using System.Collections;
+using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using PrinoVex.IExporter.PDFLibrary;
 using PrinoVex.Recovery.Edb;
+using PrinoVex.Recovery.EdbExportLib;
 using PrinoVex.Recovery.EDB.Controls;
 
 namespace PrinoVex.Recovery.EDB.Presentation
@@ -21,6 +26,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
         internal CheckBox m_chkAdvanceScan = new CheckBox { Text = "Advance scan, threads:", AutoSize = true };
         internal NumericUpDown m_numThreads = new NumericUpDown { Minimum = 1, Maximum = 64, Value = 2, Width = 50 };
         internal Button m_btnScan = new Button { Text = "Scan", AutoSize = true };
+        internal Button m_btnSavePdf = new Button { Text = "Save as PDF...", AutoSize = true, Enabled = false };
         internal Panel m_pnlView = new Panel { Dock = DockStyle.Fill };
         internal ToolStripStatusLabel m_lblStatus = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
         internal ToolStripProgressBar m_prgScan = new ToolStripProgressBar();
@@ -36,10 +42,11 @@ namespace PrinoVex.Recovery.EDB.Presentation
             l_btnEdb.Click += (s, e) => Browse(m_txtEdbPath, "EDB files (*.edb)|*.edb|All files|*.*");
             l_btnStm.Click += (s, e) => Browse(m_txtStmPath, "STM files (*.stm)|*.stm|All files|*.*");
             m_btnScan.Click += new EventHandler(btnScan_Click);
+            m_btnSavePdf.Click += new EventHandler(btnSavePdf_Click);
             FlowLayoutPanel l_pnlFiles = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             l_pnlFiles.Controls.AddRange(new Control[] { l_btnEdb, m_txtEdbPath, l_btnStm, m_txtStmPath });
             FlowLayoutPanel l_pnlScan = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            l_pnlScan.Controls.AddRange(new Control[] { l_rdoPrivateStore, m_rdoPublicStore, m_chkAdvanceScan, m_numThreads, m_btnScan });
+            l_pnlScan.Controls.AddRange(new Control[] { l_rdoPrivateStore, m_rdoPublicStore, m_chkAdvanceScan, m_numThreads, m_btnScan, m_btnSavePdf });
             StatusStrip l_objStatus = new StatusStrip();
             l_objStatus.Items.AddRange(new ToolStripItem[] { m_lblStatus, m_prgScan });
             Controls.Add(m_pnlView);
@@ -75,6 +82,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
                 ShowView(null);
                 string l_strStm = m_txtStmPath.Text != "" ? m_txtStmPath.Text : Path.ChangeExtension(m_txtEdbPath.Text, ".stm");
                 m_btnScan.Enabled = false;
+                m_btnSavePdf.Enabled = false;
                 m_prgScan.Value = 0;
                 m_objOutlookView = new OutlookView(m_txtEdbPath.Text, l_strStm, m_rdoPublicStore.Checked, (int)m_numThreads.Value, m_chkAdvanceScan.Checked);
                 m_objOutlookView.UpdateFrmProgressEvent += new OutlookView.UpdateFrmProgress(OutlookView_UpdateFrmProgress);
@@ -119,7 +127,80 @@ namespace PrinoVex.Recovery.EDB.Presentation
             if (p_bScanFailed || (p_intPercentage == 100 && p_strMessage == SCAN_COMPLETED))
             {
                 m_btnScan.Enabled = true;
+                m_btnSavePdf.Enabled = !p_bScanFailed;
             }
+        }
+
+        private void btnSavePdf_Click(object sender, EventArgs e)
+        {
+            using (FolderBrowserDialog l_objDialog = new FolderBrowserDialog())
+            {
+                if (l_objDialog.ShowDialog() == DialogResult.OK)
+                {
+                    SaveMailsAsPdf(l_objDialog.SelectedPath);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves the mails of the ticked folders as PDF files into p_strFolder and tells how many
+        /// were saved and how many failed.
+        /// </summary>
+        internal void SaveMailsAsPdf(string p_strFolder)
+        {
+            int l_intSaved = 0, l_intFailed = 0;
+            ConvertToPDF l_objConvert = new ConvertToPDF();
+            EDBPDFMapper l_objMapper = new EDBPDFMapper();
+            foreach (DictionaryEntry l_objTicked in m_objOutlookView.m_hshMailboxFolders)
+            {
+                foreach (string l_strFolderId in (ArrayList)l_objTicked.Value)
+                {
+                    EdbFolder l_objFolder = FindFolder((string)l_objTicked.Key, l_strFolderId);
+                    DataTable l_dtabItems = l_objFolder == null || s_arrItemClasses.Contains(l_objFolder.strContainerClass) ? null : l_objFolder.GetFolderItems();
+                    if (l_dtabItems == null)
+                        continue;
+                    foreach (DataRow l_objRow in l_dtabItems.Rows)
+                    {
+                        string l_strId = l_objRow["Id"].ToString();
+                        string l_strPath = Path.Combine(p_strFolder, l_objMapper.RemoveInvalidCharsFromFileName(l_strId + "_" + l_objRow["Subject"]) + ".pdf");
+                        EdbMessage l_objMessage;
+                        Mail l_objMail = new Mail();
+                        if (l_objFolder.GetMessageAsObject(l_strId, false, out l_objMessage) && EDBPDFMapper.EdbMailToPDFMail(ref l_objMessage, ref l_objMail, l_strPath, l_objConvert))
+                            l_intSaved++;
+                        else
+                            l_intFailed++;
+                    }
+                }
+            }
+            m_lblStatus.Text = "Saved as PDF: " + l_intSaved + ", failed: " + l_intFailed;
+        }
+
+        /// <summary>
+        /// Container classes of the folders that hold no mails.
+        /// </summary>
+        private static readonly string[] s_arrItemClasses = { "IPF.Contact", "IPF.Appointment", "IPF.Task", "IPF.StickyNote", "IPF.Journal" };
+
+        /// <summary>
+        /// A ticked folder: among the public folders after a public-store scan, else in the mailbox
+        /// whose name the tree shows.
+        /// </summary>
+        internal static EdbFolder FindFolder(string p_strMailboxName, string p_strFolderId)
+        {
+            if (EdbEngine.isPublicFolderScan)
+            {
+                return (EdbFolder)((EDBPublicFolder)EDBPublicFolder.hshEDBPublicFolder[0]).PublicFolders[p_strFolderId];
+            }
+            EdbMailbox l_objMailbox = FindMailbox(p_strMailboxName);
+            return l_objMailbox == null ? null : (EdbFolder)l_objMailbox.MailBoxFolders[p_strFolderId];
+        }
+
+        /// <summary>
+        /// The mailbox whose name, as the tree shows it, is p_strMailboxName.
+        /// </summary>
+        internal static EdbMailbox FindMailbox(string p_strMailboxName)
+        {
+            return EdbMailbox.hshMailbox.Values.Cast<EdbMailbox>()
+                .FirstOrDefault(m => m.strMailBoxName.Replace("\0", "").Replace("Mailbox -", "").Trim() == p_strMailboxName);
         }
 
         private void OutlookView_PopulateFolderItems(string p_strStatus)
