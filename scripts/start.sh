@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
-# Builds and starts the program under Mono, on Xvfb when there is no display. It runs through a
-# copy of the mono binary named after the program, so that the program's single-instance check,
-# which compares process names, sees another running copy.
+# Builds and starts the program under Mono, on Xvfb when there is no display, with the directory
+# stand-in reachable (scripts/directory.sh). It runs through a copy of the mono binary named after
+# the program, so that the program's single-instance check, which compares process names, sees
+# another running copy.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build src/Recovery/Recovery.csproj -nologo -v q >/dev/null
@@ -10,4 +11,4 @@ cp -f "$(command -v mono)" "$dir/EdbRecovery"
 . scripts/display.sh
 export MONO_IOMAP=all
 cd "$dir"
-exec ./EdbRecovery EdbRecovery.exe "$@"
+exec bash ../../../../../scripts/directory.sh ./EdbRecovery EdbRecovery.exe "$@"

@@ -27,6 +27,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
         internal NumericUpDown m_numThreads = new NumericUpDown { Minimum = 1, Maximum = 64, Value = 2, Width = 50 };
         internal Button m_btnScan = new Button { Text = "Scan", AutoSize = true };
         internal Button m_btnSavePdf = new Button { Text = "Save as PDF...", AutoSize = true, Enabled = false };
+        internal Button m_btnExportToExchange = new Button { Text = "Export to Exchange...", AutoSize = true, Enabled = false };
         internal Panel m_pnlView = new Panel { Dock = DockStyle.Fill };
         internal ToolStripStatusLabel m_lblStatus = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
         internal ToolStripProgressBar m_prgScan = new ToolStripProgressBar();
@@ -43,10 +44,11 @@ namespace PrinoVex.Recovery.EDB.Presentation
             l_btnStm.Click += (s, e) => Browse(m_txtStmPath, "STM files (*.stm)|*.stm|All files|*.*");
             m_btnScan.Click += new EventHandler(btnScan_Click);
             m_btnSavePdf.Click += new EventHandler(btnSavePdf_Click);
+            m_btnExportToExchange.Click += new EventHandler(btnExportToExchange_Click);
             FlowLayoutPanel l_pnlFiles = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             l_pnlFiles.Controls.AddRange(new Control[] { l_btnEdb, m_txtEdbPath, l_btnStm, m_txtStmPath });
             FlowLayoutPanel l_pnlScan = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            l_pnlScan.Controls.AddRange(new Control[] { l_rdoPrivateStore, m_rdoPublicStore, m_chkAdvanceScan, m_numThreads, m_btnScan, m_btnSavePdf });
+            l_pnlScan.Controls.AddRange(new Control[] { l_rdoPrivateStore, m_rdoPublicStore, m_chkAdvanceScan, m_numThreads, m_btnScan, m_btnSavePdf, m_btnExportToExchange });
             StatusStrip l_objStatus = new StatusStrip();
             l_objStatus.Items.AddRange(new ToolStripItem[] { m_lblStatus, m_prgScan });
             Controls.Add(m_pnlView);
@@ -83,6 +85,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
                 string l_strStm = m_txtStmPath.Text != "" ? m_txtStmPath.Text : Path.ChangeExtension(m_txtEdbPath.Text, ".stm");
                 m_btnScan.Enabled = false;
                 m_btnSavePdf.Enabled = false;
+                m_btnExportToExchange.Enabled = false;
                 m_prgScan.Value = 0;
                 m_objOutlookView = new OutlookView(m_txtEdbPath.Text, l_strStm, m_rdoPublicStore.Checked, (int)m_numThreads.Value, m_chkAdvanceScan.Checked);
                 m_objOutlookView.UpdateFrmProgressEvent += new OutlookView.UpdateFrmProgress(OutlookView_UpdateFrmProgress);
@@ -127,7 +130,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
             if (p_bScanFailed || (p_intPercentage == 100 && p_strMessage == SCAN_COMPLETED))
             {
                 m_btnScan.Enabled = true;
-                m_btnSavePdf.Enabled = !p_bScanFailed;
+                m_btnSavePdf.Enabled = m_btnExportToExchange.Enabled = !p_bScanFailed;
             }
         }
 
@@ -155,7 +158,7 @@ namespace PrinoVex.Recovery.EDB.Presentation
             {
                 foreach (string l_strFolderId in (ArrayList)l_objTicked.Value)
                 {
-                    EdbFolder l_objFolder = FindFolder((string)l_objTicked.Key, l_strFolderId);
+                    EdbFolder l_objFolder = EdbEngineExporter.FindFolder((string)l_objTicked.Key, l_strFolderId);
                     DataTable l_dtabItems = l_objFolder == null || s_arrItemClasses.Contains(l_objFolder.strContainerClass) ? null : l_objFolder.GetFolderItems();
                     if (l_dtabItems == null)
                         continue;
@@ -181,26 +184,44 @@ namespace PrinoVex.Recovery.EDB.Presentation
         private static readonly string[] s_arrItemClasses = { "IPF.Contact", "IPF.Appointment", "IPF.Task", "IPF.StickyNote", "IPF.Journal" };
 
         /// <summary>
-        /// A ticked folder: among the public folders after a public-store scan, else in the mailbox
-        /// whose name the tree shows.
+        /// Shows the export view, with one row per mailbox ticked in the tree, in place of the tree.
         /// </summary>
-        internal static EdbFolder FindFolder(string p_strMailboxName, string p_strFolderId)
+        internal void btnExportToExchange_Click(object sender, EventArgs e)
         {
-            if (EdbEngine.isPublicFolderScan)
-            {
-                return (EdbFolder)((EDBPublicFolder)EDBPublicFolder.hshEDBPublicFolder[0]).PublicFolders[p_strFolderId];
-            }
-            EdbMailbox l_objMailbox = FindMailbox(p_strMailboxName);
-            return l_objMailbox == null ? null : (EdbFolder)l_objMailbox.MailBoxFolders[p_strFolderId];
+            ExportToExchange l_objExport = new ExportToExchange(m_objOutlookView.m_hshMailboxFolders);
+            l_objExport.m_objOutLookView = m_objOutlookView;
+            l_objExport.InitializeView();
+            l_objExport.ExportMailboxesClicked += new ExportToExchange.ExportMailboxesEventHandler(ExportToExchange_ExportMailboxesClicked);
+            l_objExport.ExportMailboxesToExchangeBack += new ExportToExchange.ExportMailboxesToExchangeBackEventHandler(ExportToExchange_Back);
+            l_objExport.Dock = DockStyle.Fill;
+            ShowView(l_objExport);
         }
 
         /// <summary>
-        /// The mailbox whose name, as the tree shows it, is p_strMailboxName.
+        /// Exports the recovered mailboxes into the validated accounts, showing the counts, then
+        /// shows the tree again.
         /// </summary>
-        internal static EdbMailbox FindMailbox(string p_strMailboxName)
+        private void ExportToExchange_ExportMailboxesClicked(object sender, ExportClickedEventArgs e)
         {
-            return EdbMailbox.hshMailbox.Values.Cast<EdbMailbox>()
-                .FirstOrDefault(m => m.strMailBoxName.Replace("\0", "").Replace("Mailbox -", "").Trim() == p_strMailboxName);
+            EdbEngineExporter l_objExporter = new EdbEngineExporter();
+            l_objExporter.UpdateCount += new EdbEngineExporter.UpdateCountHandler(Exporter_UpdateCount);
+            l_objExporter.ExportMailboxes(e.m_hshMailboxes, e.m_arlMailboxesServer);
+            ShowView(e.m_objOutLookViewInstance);
+        }
+
+        private void ExportToExchange_Back(object sender, ExportClickedEventArgs e)
+        {
+            ShowView(e.m_objOutLookViewInstance);
+        }
+
+        private void Exporter_UpdateCount(object sender, UpdateCountEventArgs e)
+        {
+            int[] l_arrCounts = e.m_iCountArray;
+            m_lblStatus.Text = e.MailBox + (e.m_bIsLastUpdate ? " exported: " : " exporting: ") + l_arrCounts[EdbEngineExporter.MAILS] + " mails, "
+                + l_arrCounts[EdbEngineExporter.CONTACTS] + " contacts, " + l_arrCounts[EdbEngineExporter.APPOINTMENTS] + " appointments, "
+                + l_arrCounts[EdbEngineExporter.TASKS] + " tasks, " + l_arrCounts[EdbEngineExporter.NOTES] + " notes, "
+                + l_arrCounts[EdbEngineExporter.JOURNALS] + " journal entries";
+            Refresh();
         }
 
         private void OutlookView_PopulateFolderItems(string p_strStatus)
