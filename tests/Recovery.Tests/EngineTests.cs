@@ -56,6 +56,8 @@ namespace PrinoVex.Recovery.Tests
             EdbAttachment l_objAttachment = l_objMessage.objAttachment.Cast<EdbAttachment>().Single();
             Assert.Equal("report.bin", l_objAttachment.m_strAttachmentFileName);
             Assert.Equal(SyntheticEdb.AttachmentData, l_objAttachment.m_btAttachmentData);
+            Assert.True(Folder(l_objMailbox, SyntheticEdb.InboxId).GetMessageAsObject(SyntheticEdb.RtfMailId, false, out l_objMessage));
+            Assert.Equal(SyntheticEdb.RtfText, l_objMessage.RTFBody);
         }
 
         [Theory]
