@@ -171,10 +171,6 @@ namespace PrinoVex.Recovery.Edb
     internal class EdbHelper
     {
         private const uint EDB_SIGNATURE = 0x89ABCDEF;
-        /// <summary>
-        /// Object id of the catalog (MSysObjects) tree.
-        /// </summary>
-        private const int CATALOG_OBJID = 2;
 
         internal delegate void ScanStatusUpdateHandler(string p_strMessage, int p_intPer);
         internal event ScanStatusUpdateHandler updateScanStatus;
