@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PrinoVex.Recovery.EDB.Controls;
 using PrinoVex.Recovery.EDB.Presentation;
@@ -87,6 +88,37 @@ namespace PrinoVex.Recovery.Tests
                 WaitFor(() => l_objPreview.BodyText == SyntheticEdb.LongBody);
                 Assert.Contains("Subject: Quarterly report", l_objPreview.HeaderText);
                 Assert.Contains("bob@example.com", l_objPreview.HeaderText);
+            }
+        }
+
+        /// <summary>
+        /// Clicks a row's first cell as the mouse does: button down, then up.
+        /// </summary>
+        private static void Click(DataGridView p_objGrid, int p_intRow)
+        {
+            System.Drawing.Rectangle l_objCell = p_objGrid.GetCellDisplayRectangle(0, p_intRow, false);
+            MouseEventArgs l_objArgs = new MouseEventArgs(MouseButtons.Left, 1, l_objCell.X + l_objCell.Width / 2, l_objCell.Y + l_objCell.Height / 2, 0);
+            foreach (string l_strMethod in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(DataGridView).GetMethod(l_strMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(MouseEventArgs) }, null)
+                    .Invoke(p_objGrid, new object[] { l_objArgs });
+        }
+
+        [Fact]
+        public void ClickingTheCurrentRow_PreviewsIt_AndAnRtfMailShowsItsText()
+        {
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(8192)))
+            {
+                TreeView l_objTree = l_objForm.m_objOutlookView.folderTree;
+                MailBoxTab l_objTab = null;
+                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Contacts");
+                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 1);
+                Click(l_objTab.ItemGrid, 0);
+                Assert.Contains("erin@example.com", ((MSGPreview)l_objTab.MessagePreview).HeaderText);
+
+                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Inbox");
+                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 2);
+                Click(l_objTab.ItemGrid, l_objTab.ItemGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)((DataRowView)r.DataBoundItem)["Id"] == SyntheticEdb.RtfMailId).Index);
+                Assert.Equal("Hello RTF", ((MSGPreview)l_objTab.MessagePreview).BodyText.Trim());
             }
         }
 

@@ -25,6 +25,8 @@ namespace PrinoVex.Recovery.EDB.Controls
                 SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false };
             m_objPreview = new MSGPreview { Dock = DockStyle.Fill };
             m_objItemGrid.SelectionChanged += new EventHandler(ItemGrid_SelectionChanged);
+            // A click previews its row also when it is already the current one (no selection change).
+            m_objItemGrid.CellClick += new DataGridViewCellEventHandler(ItemGrid_SelectionChanged);
             Controls.Add(m_objPreview);
             Controls.Add(new Splitter { Dock = DockStyle.Top });
             Controls.Add(m_objItemGrid);
