@@ -69,6 +69,23 @@ namespace PrinoVex.Recovery.Tests
             return l_objNode;
         }
 
+        /// <summary>
+        /// Selects a folder of the test mailbox and waits for its tab to list that many rows.
+        /// </summary>
+        private static MailBoxTab ShowFolder(Frmain p_objForm, string p_strFolder, int p_intRows)
+        {
+            TreeView l_objTree = p_objForm.m_objOutlookView.folderTree;
+            l_objTree.SelectedNode = Node(l_objTree, "Test User", p_strFolder);
+            MailBoxTab l_objTab = null;
+            WaitFor(() => (l_objTab = Find<MailBoxTab>(p_objForm)) != null && l_objTab.ItemGrid.Rows.Count == p_intRows);
+            return l_objTab;
+        }
+
+        private static DataGridViewRow RowOf(MailBoxTab p_objTab, string p_strId)
+        {
+            return p_objTab.ItemGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)((DataRowView)r.DataBoundItem)["Id"] == p_strId);
+        }
+
         [Fact]
         public void Scan_BuildsTheTree_AndInboxPreviewsTheMail()
         {
@@ -79,11 +96,8 @@ namespace PrinoVex.Recovery.Tests
                 Assert.Equal(new[] { "Calendar", "Contacts", "Inbox", "Journal", "Notes", "Tasks" },
                     Node(l_objTree, "Test User").Nodes.Cast<TreeNode>().Select(n => n.Text));
 
-                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Inbox");
-                MailBoxTab l_objTab = null;
-                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 2);
-                DataGridViewRow l_objRow = l_objTab.ItemGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)((DataRowView)r.DataBoundItem)["Id"] == SyntheticEdb.MailId);
-                l_objTab.ItemGrid.CurrentCell = l_objRow.Cells[0];
+                MailBoxTab l_objTab = ShowFolder(l_objForm, "Inbox", 2);
+                l_objTab.ItemGrid.CurrentCell = RowOf(l_objTab, SyntheticEdb.MailId).Cells[0];
                 MSGPreview l_objPreview = (MSGPreview)l_objTab.MessagePreview;
                 WaitFor(() => l_objPreview.BodyText == SyntheticEdb.LongBody);
                 Assert.Contains("Subject: Quarterly report", l_objPreview.HeaderText);
@@ -108,16 +122,12 @@ namespace PrinoVex.Recovery.Tests
         {
             using (Frmain l_objForm = Scan(SyntheticEdb.Create(8192)))
             {
-                TreeView l_objTree = l_objForm.m_objOutlookView.folderTree;
-                MailBoxTab l_objTab = null;
-                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Contacts");
-                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 1);
+                MailBoxTab l_objTab = ShowFolder(l_objForm, "Contacts", 1);
                 Click(l_objTab.ItemGrid, 0);
                 Assert.Contains("erin@example.com", ((MSGPreview)l_objTab.MessagePreview).HeaderText);
 
-                l_objTree.SelectedNode = Node(l_objTree, "Test User", "Inbox");
-                WaitFor(() => (l_objTab = Find<MailBoxTab>(l_objForm)) != null && l_objTab.ItemGrid.Rows.Count == 2);
-                Click(l_objTab.ItemGrid, l_objTab.ItemGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)((DataRowView)r.DataBoundItem)["Id"] == SyntheticEdb.RtfMailId).Index);
+                l_objTab = ShowFolder(l_objForm, "Inbox", 2);
+                Click(l_objTab.ItemGrid, RowOf(l_objTab, SyntheticEdb.RtfMailId).Index);
                 Assert.Equal("Hello RTF", ((MSGPreview)l_objTab.MessagePreview).BodyText.Trim());
             }
         }
