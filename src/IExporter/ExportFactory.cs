@@ -50,8 +50,10 @@ namespace PrinoVex.IExporter
                     lock (lockObject)
                     {
                         // If no type matched, fulltype is null, CreateInstance throws, the error
-                        // is logged and null is returned.
-                        exporter = (IExport)Activator.CreateInstance(fulltype);
+                        // is logged and null is returned. A caller that got here first keeps its
+                        // exporter.
+                        if (exporter == null)
+                            exporter = (IExport)Activator.CreateInstance(fulltype);
                     }
 
                     if (exporter == null)

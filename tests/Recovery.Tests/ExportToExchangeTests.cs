@@ -98,6 +98,27 @@ namespace PrinoVex.Recovery.Tests
         }
 
         [Fact]
+        public void Export_PairsEachRowWithItsLastCheckedAccount()
+        {
+            using (Form l_objHost = new Form())
+            {
+                ExportToExchange l_objView = View(l_objHost, "A", "B");
+                DataGridView l_objGrid = MainWindowTests.Find<DataGridView>(l_objView);
+                ArrayList l_arlAccounts = null;
+                l_objView.ExportMailboxesClicked += (s, e) => l_arlAccounts = e.m_arlMailboxesServer;
+                Type(l_objGrid, 1, "jdoe");
+                Type(l_objGrid, 0, "jdoe");
+                Type(l_objGrid, 0, "asmith");
+                Assert.Empty(Alerts(() => l_objView.btnExport.PerformClick()));
+                Assert.Equal(new[] { "asmith", "jdoe" }, l_arlAccounts.Cast<string>());
+                l_arlAccounts = null;
+                Alerts(() => Type(l_objGrid, 0, "nomail"));
+                Assert.Contains(PrinoVex.Recovery.EDB.Message.EXPORT_EXCH_VALIDATE, Alerts(() => l_objView.btnExport.PerformClick()).Single());
+                Assert.Null(l_arlAccounts);
+            }
+        }
+
+        [Fact]
         public void Export_WritesTheTickedFoldersIntoTheStore()
         {
             string l_strStore = Path.Combine(Path.GetTempPath(), "ExchangeStore", "asmith");

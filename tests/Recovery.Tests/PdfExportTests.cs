@@ -68,6 +68,32 @@ namespace PrinoVex.Recovery.Tests
             Assert.Empty(l_objMail.Attachments);
         }
 
+        private static void AddHtmlMail(E p_objEdb, string p_strId, string p_strHtml, string p_strAttachment)
+        {
+            p_objEdb.AddRow("1-101", E.Hex("7F0000" + p_strId.Substring(12)), SyntheticEdb.Row("Q6748", SyntheticEdb.Id(SyntheticEdb.InboxId), "N67b0", SyntheticEdb.Id(p_strId), "S1a", "IPM.Note", "Se1d", "Html"));
+            System.Collections.Generic.Dictionary<string, object> l_dicRow = SyntheticEdb.Row("N67b0", SyntheticEdb.Id(p_strId), "Q6748", SyntheticEdb.Id(SyntheticEdb.InboxId),
+                "S1a", "IPM.Note", "N1013", System.Text.Encoding.UTF8.GetBytes(p_strHtml));
+            if (p_strAttachment != null)
+                l_dicRow["N67b3"] = SyntheticEdb.Id(p_strAttachment + "00000000");
+            p_objEdb.AddRow("Msg", E.Hex("7F" + p_strId + "08"), l_dicRow);
+        }
+
+        [Fact]
+        public void EdbMailToPDFMail_HtmlWithImages_KeepsTheBody_AndAnImageWhoseIdHasNoAt()
+        {
+            const string l_strNoAttachment = "010000000000100C", l_strPlainId = "010000000000100D", l_strAttachment = "0100000000002003";
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                AddHtmlMail(w, l_strNoAttachment, "<html><body>Only a remote image <img src=\"cid:logo.png@01\"></body></html>", null);
+                AddHtmlMail(w, l_strPlainId, "<html><body>Chart <img src=\"cid:chart.png\"></body></html>", l_strAttachment);
+                w.AddRow("1-23", E.Hex("7F" + l_strAttachment + "08"), SyntheticEdb.Row("Q3f88", SyntheticEdb.Id(l_strAttachment), "L3705", 1, "S3707", "chart.png",
+                    "S3712", "chart.png", "N3701", new E.Lv(new byte[] { 1, 2, 3 })));
+            });
+            EdbFolder l_objInbox = Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId);
+            Assert.Contains("Only a remote image", Content(Map(l_objInbox, l_strNoAttachment, SyntheticEdb.NewPath(".pdf"))).HtmlBody);
+            Assert.Equal("chart.png", Content(Map(l_objInbox, l_strPlainId, SyntheticEdb.NewPath(".pdf"))).Attachments.Cast<MimePart>().Single().FileName);
+        }
+
         [Fact]
         public void MainWindow_SaveAsPdf_CountsTheRefusedMailsAsFailed()
         {

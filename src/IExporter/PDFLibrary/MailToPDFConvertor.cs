@@ -65,9 +65,9 @@ namespace PrinoVex.IExporter.PDFLibrary
                 }
                 return false;
             }
-            // Also reached when MailObj is null or has neither an EML path nor MIME content, so a
-            // call that converts nothing still reports success.
-            return true;
+            // Reached when MailObj is null or has neither an EML path nor MIME content: nothing
+            // was converted.
+            return false;
         }
         #endregion
     }

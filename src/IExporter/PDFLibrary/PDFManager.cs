@@ -12,9 +12,8 @@ namespace PrinoVex.IExporter.PDFLibrary
 {
     #region PDFManager
     /// <summary>
-    /// Every conversion writes a temporary .eml or .pdf under the Temp folder beside the assembly,
-    /// and convertFileToPDF deletes that whole folder when it finishes. Concurrent conversions in
-    /// one process therefore share and remove each other's files.
+    /// Every conversion writes a temporary .eml or .pdf under the Temp folder beside the assembly
+    /// and deletes only its own files, so concurrent conversions in one process share the folder.
     /// </summary>
     internal class PDFManager
     {
@@ -70,8 +69,6 @@ namespace PrinoVex.IExporter.PDFLibrary
 
                 tempFilePath = Path.Combine(tempFilePath, random.Next() + ".eml");
                 objEmail.SaveEml(tempFilePath);
-                // By the time this returns, convertFileToPDF has removed the Temp folder, so this
-                // check normally finds nothing left to delete.
                 result = convertFileToPDF(tempFilePath, PDFPath);
 
                 if (File.Exists(tempFilePath))
@@ -175,7 +172,7 @@ namespace PrinoVex.IExporter.PDFLibrary
         /// </summary>
         private bool convertFileToPDF(string SourceFilePath,string PDFPath)
         {
-            string cssString, pdfFilePath;
+            string cssString, pdfFilePath = "";
             string tempFilePath="";
             try
             {
@@ -213,8 +210,8 @@ namespace PrinoVex.IExporter.PDFLibrary
 
                 //Convert MSG/EML to pdf API by MajorSoft.
                 objMailConvert.Convert(SourceFilePath, pdfFilePath, MessageClass.OptionString + cssString);
-                // data.txt is the pdftk update_info input, written from UpdateInfo and then
-                // removed with the Temp folder.
+                // data.txt is the pdftk update_info input, written from UpdateInfo once and kept
+                // for later conversions.
                 string dataFile = Path.Combine(tempFilePath, "data.txt");
 
                 //Create data.txt file if not exist.
@@ -235,7 +232,6 @@ namespace PrinoVex.IExporter.PDFLibrary
                 proc.Start();
 
                 // Waits by polling every 500 ms with no timeout, so a hung pdftk blocks this call.
-                // The exit code is never checked, so a pdftk failure still returns true.
                 while (proc.HasExited == false)
                 {
                     System.Threading.Thread.Sleep(500);
@@ -251,6 +247,12 @@ namespace PrinoVex.IExporter.PDFLibrary
                     MessageClass.ObjLogger.Error("PDFManager Class -> ConvertFileToPDF :: " + objMailConvert.ErrorMessage);
                     return false;
                 }
+                // A pdftk failure, such as an unwritable destination, leaves no PDF behind.
+                if (proc.ExitCode != 0 || !File.Exists(PDFPath))
+                {
+                    MessageClass.ObjLogger.Error("PDFManager Class -> ConvertFileToPDF :: pdftk exit code " + proc.ExitCode + ", no PDF at " + PDFPath);
+                    return false;
+                }
             }
             catch (Exception err)
             {
@@ -260,11 +262,12 @@ namespace PrinoVex.IExporter.PDFLibrary
             }
             finally
             {
-                // Cleanup failures are ignored so they do not replace the method's result.
+                // Cleanup failures are ignored so they do not replace the method's result. Only this
+                // conversion's intermediate PDF is removed; other conversions may be using Temp.
                 try
                 {
-                    if (Directory.Exists(tempFilePath))
-                        Directory.Delete(tempFilePath, true);
+                    if (File.Exists(pdfFilePath))
+                        File.Delete(pdfFilePath);
                 }
                 catch
                 { }

@@ -131,9 +131,9 @@ namespace PrinoVex.Recovery.EDB
                 PrinoVex.Gadgets.Util.ShowAlert(Message.PRODUCT_NAME, Message.VALIDATE_MESSAGE_EXPORTEXCHANGE);
                 return;
             }
-            // Every row needs a text, and the number of directory-checked names must also equal
-            // the number of recovered mailboxes, or export is refused.
-            if (m_hshMailboxes.Count != m_arlListMailboxesServer.Count)
+            // Every row needs a text, and every row must hold a directory-checked name, or export
+            // is refused.
+            if (m_hshMailboxes.Count != m_arlListMailboxesServer.Count || m_arlListMailboxesServer.Contains(null))
             {
                 PrinoVex.Gadgets.Util.ShowAlert(Message.PRODUCT_NAME, Message.EXPORT_EXCH_VALIDATE);
                 return;
@@ -145,8 +145,8 @@ namespace PrinoVex.Recovery.EDB
                 ExportClickedEventArgs lExportClickedEventArgs = new ExportClickedEventArgs();
                 lExportClickedEventArgs.m_boolExportClicked = true;
                 lExportClickedEventArgs.m_objOutLookViewInstance = m_objOutLookView;
-                // Recovered mailboxes go with the ordered server names; the hashtable has no fixed
-                // key order, so the two are paired only by count.
+                // The server names are in row order, and the rows are in the hashtable's key
+                // order, so each recovered mailbox goes with the name typed in its row.
                 lExportClickedEventArgs.m_hshMailboxes = this.m_hshMailboxes;
                 lExportClickedEventArgs.m_arlMailboxesServer = this.m_arlListMailboxesServer;
                 ExportMailboxesClicked(new object(), lExportClickedEventArgs);
@@ -260,16 +260,20 @@ namespace PrinoVex.Recovery.EDB
                     // The whole row's style is replaced, underlined when valid and struck out when
                     // not, to show the result of the last check.
                     dgViewForPSTColl.Rows[dgViewForPSTColl.CurrentCell.RowIndex].DefaultCellStyle = cellStyleUnderline;
-                    // Each valid edit appends a name, so editing the same row twice adds it twice;
-                    // Export compares only the count of this list with the mailbox count, not
-                    // which rows it came from.
-                    m_arlListMailboxesServer.Add(dgViewForPSTColl.CurrentCell.Value.ToString());
+                    // Each row keeps its last valid name at its own index, so a row edited twice
+                    // holds one name and the names stay in row order.
+                    while (m_arlListMailboxesServer.Count <= dgViewForPSTColl.CurrentCell.RowIndex)
+                        m_arlListMailboxesServer.Add(null);
+                    m_arlListMailboxesServer[dgViewForPSTColl.CurrentCell.RowIndex] = dgViewForPSTColl.CurrentCell.Value.ToString();
                 }
                 else
                 {
                     DataGridViewCellStyle cellStyleUnderline = new DataGridViewCellStyle();
                     cellStyleUnderline.Font = new Font(dgViewForPSTColl.Font, FontStyle.Strikeout);
                     dgViewForPSTColl.Rows[dgViewForPSTColl.CurrentCell.RowIndex].DefaultCellStyle = cellStyleUnderline;
+                    // A row whose new name failed the check no longer holds its earlier name.
+                    if (dgViewForPSTColl.CurrentCell.RowIndex < m_arlListMailboxesServer.Count)
+                        m_arlListMailboxesServer[dgViewForPSTColl.CurrentCell.RowIndex] = null;
                 }
 
 

@@ -129,12 +129,11 @@ namespace PrinoVex.Recovery.EdbExportLib
                             // "image001.png@01D2".
                             strImageCID = strImageCID.Trim('\\', '\"', '"');
                             strImageCID = strImageCID.Remove(0, strHtmlSrc.Length);
-                            objContentIdArrayList.Add(strImageCID);
 
                             // The image name is the text between the last ':' before the next '@'
                             // and that '@'. For "cid:image001.png@01D2" this gives "image001.png".
                             // If no '@' follows, the index is -1 and Substring throws into the
-                            // catch.
+                            // catch before either list gets an entry.
                             int iSrcEndIndex = strHtmlPage.IndexOf("@", iStartIndex);
                             int j = iSrcEndIndex;
                             for (; j > 0; j--)
@@ -148,6 +147,7 @@ namespace PrinoVex.Recovery.EdbExportLib
                             strImageName = strHtmlPage.Substring(j, (iSrcEndIndex - j));
                             if (strImageName.Contains(strHtmlSrc))
                                 strImageName = strImageName.Remove(0, strHtmlSrc.Length);
+                            objContentIdArrayList.Add(strImageCID);
                             objImageNameArrayList.Add(strImageName);
                             // Moving on from the '>' of this tag keeps the next IndexOf from
                             // finding the same reference again.
