@@ -34,6 +34,15 @@ namespace PrinoVex.Recovery.Tests
         }
 
         [Fact]
+        public void GetMessageAsEML_HighImportanceIsTheHighestPriority()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w => SyntheticEdb.ItemRow(w, "Msg", SyntheticEdb.MailId)["L26"] = 2);
+            string l_strEml;
+            Assert.True(Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId).GetMessageAsEML(SyntheticEdb.MailId, false, out l_strEml));
+            Assert.Equal("1", MimeMessage.Load(l_strEml).Headers["X-Priority"]);
+        }
+
+        [Fact]
         public void GetMessageAsEML_Edb2003MessageInTheStmFile()
         {
             const string l_strId = "010000000000100A";

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text;
 using PrinoVex.Recovery.Edb;
 using PrinoVex.Recovery.Tests.Helpers;
 using Xunit;
@@ -96,6 +98,57 @@ namespace PrinoVex.Recovery.Tests
             EdbEngine l_objEngine = Open(SyntheticEdb.Create(4096));
             l_objEngine.RecoveryStatusUpdateEvent += (m, p) => { throw new InvalidOperationException("listener failed"); };
             Assert.False(l_objEngine.InitPrivateStore());
+        }
+
+        [Theory]
+        [InlineData(4096)]
+        [InlineData(32768)]
+        public void HtmlBodyColumn_IsReadAsUtf8(int p_intPageSize)
+        {
+            string l_strPath = SyntheticEdb.Create(p_intPageSize, false, w =>
+            {
+                foreach (string l_strId in new[] { SyntheticEdb.NoteId, SyntheticEdb.JournalEntryId })
+                {
+                    Dictionary<string, object> l_dicRow = SyntheticEdb.ItemRow(w, p_intPageSize == 32768 ? "Body-1-67" : "Msg", l_strId);
+                    l_dicRow.Remove("S1000");
+                    l_dicRow["N1013"] = Encoding.UTF8.GetBytes("Gr\u00fc\u00dfe");
+                }
+            });
+            EdbMailbox l_objMailbox = ScanMailbox(l_strPath);
+            EdbNote l_objNote;
+            Assert.True(Folder(l_objMailbox, SyntheticEdb.NotesId).GetNote(SyntheticEdb.NoteId, out l_objNote));
+            Assert.Equal("Gr\u00fc\u00dfe", l_objNote.strBody);
+            EdbJounal l_objJournal;
+            Assert.True(Folder(l_objMailbox, SyntheticEdb.JournalId).GetJournal(SyntheticEdb.JournalEntryId, out l_objJournal));
+            Assert.Equal("Gr\u00fc\u00dfe", l_objJournal.strBody);
+        }
+
+        [Fact]
+        public void SenderAndRecipients_AddressOnlySender_Utf8SenderName_WideCharacterInAName()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                Dictionary<string, object> l_dicMail = SyntheticEdb.ItemRow(w, "Msg", SyntheticEdb.MailId);
+                l_dicMail["N67b6"] = SyntheticEdb.Sender("", "zed@example.com");
+                l_dicMail["N67b4"] = SyntheticEdb.Recipients(1, "Bob \u9234\uD83D\uDE00", "bob@example.com");
+                Dictionary<string, object> l_dicRtfMail = SyntheticEdb.ItemRow(w, "Msg", SyntheticEdb.RtfMailId);
+                byte[] l_btName = Encoding.UTF8.GetBytes("Zo\u00eb");
+                l_dicRtfMail["N67b6"] = new byte[4].Concat(new[] { (byte)l_btName.Length }).Concat(l_btName).Concat(new byte[] { 0 }).ToArray();
+                l_dicRtfMail["L3fde"] = 65001;
+                SyntheticEdb.ItemRow(w, "1-101", SyntheticEdb.RtfMailId)["S42"] = "";
+            });
+            EdbFolder l_objInbox = Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId);
+            EdbMessage l_objMessage;
+            Assert.True(l_objInbox.GetMessageAsObject(SyntheticEdb.MailId, false, out l_objMessage));
+            Assert.Equal("zed@example.com", l_objMessage.From.strEmail);
+            Assert.Equal("bob@example.com", l_objMessage.To.Single().strEmail);
+            Assert.True(l_objInbox.GetMessageAsObject(SyntheticEdb.RtfMailId, false, out l_objMessage));
+            Assert.Equal("Zo\u00eb", l_objMessage.From.strName);
+
+            // A message table without the code page column still gives the sender.
+            l_strPath = SyntheticEdb.Create(4096, false, w => w.Find("FolderTemplate").Columns.Single(c => c.Name == "L3fde").Name = "L3fdd");
+            Assert.True(Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId).GetMessageAsObject(SyntheticEdb.MailId, false, out l_objMessage));
+            Assert.Equal("alice@example.com", l_objMessage.From.strEmail);
         }
 
         [Fact]

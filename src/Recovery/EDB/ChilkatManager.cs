@@ -36,18 +36,19 @@ namespace PrinoVex.Recovery.Edb
                 ///Following is required to mark a message as read, importatnt, or flagged
                 eml.AddHeaderField("FlagRequest", p_objMessage.FlagRequest);
                 
-                // Importance is mapped from its text form: 0 gives X-Priority 5, 1 gives 1, and 2
-                // gives 3. Any other value adds no priority header.
+                // Importance is kept one above the stored value (1 low, 2 normal, 3 high) and is
+                // mapped from its text form: 1 gives X-Priority 5, 2 gives 3, and 3 gives 1. Any
+                // other value adds no priority header.
                 switch (p_objMessage.Importance.ToString())
                 {
-                    case ("0"):
-                        eml.AddHeaderField("X-Priority", "5");
-                        break;
                     case ("1"):
-                        eml.AddHeaderField("X-Priority", "1");
+                        eml.AddHeaderField("X-Priority", "5");
                         break;
                     case ("2"):
                         eml.AddHeaderField("X-Priority", "3");
+                        break;
+                    case ("3"):
+                        eml.AddHeaderField("X-Priority", "1");
                         break;
                     default:
                         break;

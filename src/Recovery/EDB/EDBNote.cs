@@ -192,14 +192,13 @@ namespace PrinoVex.Recovery.Edb
                                     else
                                         boolHasAttachment = false;
                                     break;
-                                // The body arrives as a hex string; ASCII decoding turns any byte
-                                // above 127 into '?'.
+                                // The body arrives as a hex string of UTF-8 bytes.
                                 case "N1013":
                                     try
                                     {
                                         string strHex = arrTemp[0].ToString();
                                         byte[] bytBody = EdbHelper.HexStringToByteArray(strHex);
-                                        System.Text.ASCIIEncoding asen = new System.Text.ASCIIEncoding(); //text standard
+                                        System.Text.UTF8Encoding asen = new System.Text.UTF8Encoding(); //text standard
                                         strBody = asen.GetString(bytBody);
                                     }
                                     catch (Exception ex)
@@ -325,7 +324,7 @@ namespace PrinoVex.Recovery.Edb
                                 byte[] bytCompBody = EdbHelper.HexStringToByteArray(arrTemp[0].ToString());
                                 string strDecompressedRTFBody = null;
                                 // strRTFBody is only assigned when the decoder reports success;
-                                // decode errors are dropped without logging.
+                                // decode errors are logged.
                                 if (EdbHelper.LzfuDecoderVersion2(bytCompBody, out strDecompressedRTFBody))
                                 {
                                     strRTFBody = strDecompressedRTFBody;
@@ -333,6 +332,8 @@ namespace PrinoVex.Recovery.Edb
                             }
                             catch (Exception ex)
                             {
+                                EdbEngine.m_objLogFile.Debug(ex.Message);
+                                EdbEngine.m_objLogFile.Debug(ex.StackTrace);
                             }
                         }
                     }
@@ -396,7 +397,7 @@ namespace PrinoVex.Recovery.Edb
                                     {
                                         string strHex = arrTemp[0].ToString();
                                         byte[] bytBody = EdbHelper.HexStringToByteArray(strHex);
-                                        System.Text.ASCIIEncoding asen = new System.Text.ASCIIEncoding(); //text standard
+                                        System.Text.UTF8Encoding asen = new System.Text.UTF8Encoding(); //text standard
                                         strBody = asen.GetString(bytBody);
                                     }
                                     catch (Exception ex)
@@ -502,6 +503,8 @@ namespace PrinoVex.Recovery.Edb
                             }
                             catch (Exception ex)
                             {
+                                EdbEngine.m_objLogFile.Debug(ex.Message);
+                                EdbEngine.m_objLogFile.Debug(ex.StackTrace);
                             }
                         }
                     }

@@ -164,6 +164,7 @@ namespace PrinoVex.Recovery.Edb
                             Message = objMsg;
                             // The name falls back first to the S3704 column, then to the embedded
                             // message's subject. When a name is found, it overwrites that subject.
+                            // Without an embedded message only the columns give the name.
                             if (m_strAttachmentFileName == null || m_strAttachmentFileName == "")
                             {
                                 if (p_dictColVal.ContainsKey("S3704") == true)
@@ -177,9 +178,10 @@ namespace PrinoVex.Recovery.Edb
                             }
                             if (m_strAttachmentFileName == null || m_strAttachmentFileName == "")
                             {
-                                m_strAttachmentFileName = Message.strSubject;
+                                if (Message != null)
+                                    m_strAttachmentFileName = Message.strSubject;
                             }
-                            else
+                            else if (Message != null)
                             {
                                 Message.strSubject = m_strAttachmentFileName;
                             }
@@ -263,6 +265,7 @@ namespace PrinoVex.Recovery.Edb
                     }
                     catch (Exception)
                     {
+                        EdbMessage.m_hshMessageMap.Remove(p_strId);
                     }
                 }
                 else
@@ -367,7 +370,8 @@ namespace PrinoVex.Recovery.Edb
                             EdbMessage objMsg;
                             GetEmbeddedAttachment(p_ObjID, p_objTable.m_strTableName, out objMsg);
                             Message = objMsg;
-                            Message.strSubject = m_strAttachmentFileName;
+                            if (Message != null)
+                                Message.strSubject = m_strAttachmentFileName;
                             try
                             {
                                 Message.SentOn = DateTime.FromFileTime(long.Parse(p_strDateModified));

@@ -882,9 +882,8 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strTemp = arrColVal[0].ToString();
                                             byte[] byteArr = EdbHelper.HexStringToByteArray(strTemp);
-                                            ASCIIEncoding ascii = new ASCIIEncoding();
-                                            // ASCII decoding turns every byte above 0x7F into '?'.
-                                            this.Body = ascii.GetString(byteArr);
+                                            UTF8Encoding utf8 = new UTF8Encoding();
+                                            this.Body = utf8.GetString(byteArr);
                                         }
                                         catch (Exception _err)
                                         {
@@ -1493,8 +1492,8 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strTemp = arrColVal[0].ToString();
                                             byte[] byteArr = EdbHelper.HexStringToByteArray(strTemp);
-                                            ASCIIEncoding ascii = new ASCIIEncoding();
-                                            this.Body = ascii.GetString(byteArr);
+                                            UTF8Encoding utf8 = new UTF8Encoding();
+                                            this.Body = utf8.GetString(byteArr);
                                         }
                                         catch (Exception _err)
                                         {
@@ -2152,8 +2151,8 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strTemp = arrColVal[0].ToString();
                                             byte[] byteArr = EdbHelper.HexStringToByteArray(strTemp);
-                                            ASCIIEncoding ascii = new ASCIIEncoding();
-                                            this.Body = ascii.GetString(byteArr);
+                                            UTF8Encoding utf8 = new UTF8Encoding();
+                                            this.Body = utf8.GetString(byteArr);
                                         }
                                         catch (Exception _err)
                                         {

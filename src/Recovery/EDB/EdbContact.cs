@@ -1543,10 +1543,10 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             strContactBody = ContactBody[0].ToString();
                                             // The column is a hex string. Its bytes are kept raw
-                                            // in btContactBody and also decoded as ASCII for
-                                            // strHtmlBody, so non-ASCII bytes show up as '?'.
+                                            // in btContactBody and also decoded as UTF-8 for
+                                            // strHtmlBody.
                                             btContactBody = EdbHelper.HexStringToByteArray(strContactBody);
-                                            strHtmlBody = new System.Text.ASCIIEncoding().GetString(btContactBody);
+                                            strHtmlBody = new System.Text.UTF8Encoding().GetString(btContactBody);
                                         }
                                     }
                                     catch { }
@@ -1875,7 +1875,7 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             strContactBody = ContactBody[0].ToString();
                                             btContactBody = EdbHelper.HexStringToByteArray(strContactBody);
-                                            strHtmlBody = new System.Text.ASCIIEncoding().GetString(btContactBody);
+                                            strHtmlBody = new System.Text.UTF8Encoding().GetString(btContactBody);
                                         }
                                     }
                                     catch { }

@@ -578,12 +578,11 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strBinaryCompressedData = arrVals[0].ToString();
                                             byte[] byte_text = EdbHelper.HexStringToByteArray(strBinaryCompressedData);
-                                            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-                                            // The bytes are decoded as ASCII, so any byte above
-                                            // 0x7F comes out as '?'. Odd-length or non-hex input
-                                            // is handled by HexStringToByteArray, and whatever it
-                                            // throws is logged here.
-                                            strBody = asciiEncoding.GetString(byte_text);
+                                            System.Text.UTF8Encoding utf8Encoding = new System.Text.UTF8Encoding();
+                                            // The bytes are decoded as UTF-8. Odd-length or non-hex
+                                            // input is handled by HexStringToByteArray, and
+                                            // whatever it throws is logged here.
+                                            strBody = utf8Encoding.GetString(byte_text);
                                         }
                                         catch (System.Exception e)
                                         {
@@ -1007,8 +1006,8 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strBinaryCompressedData = arrVals[0].ToString();
                                             byte[] byte_text = EdbHelper.HexStringToByteArray(strBinaryCompressedData);
-                                            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-                                            strBody = asciiEncoding.GetString(byte_text);
+                                            System.Text.UTF8Encoding utf8Encoding = new System.Text.UTF8Encoding();
+                                            strBody = utf8Encoding.GetString(byte_text);
                                         }
                                         catch (System.Exception e)
                                         {

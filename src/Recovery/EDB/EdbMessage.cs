@@ -980,10 +980,8 @@ namespace PrinoVex.Recovery.Edb
                                 int codePage = -1;
                                 EdbEngine.m_objLogFile.Debug(f_objHtmlVal[0].ToString());
                                 byte[] input = EdbHelper.HexStringToByteArray(f_objHtmlVal[0].ToString());
-                                // This index throws when "L3fde" is absent, which skips the whole
-                                // sender step through the surrounding catch. When the key is
-                                // present but null, the code page stays -1.
-                                objDataArr = p_dictColVal["L3fde"];
+                                // When "L3fde" is absent or null, the code page stays -1.
+                                p_dictColVal.TryGetValue("L3fde", out objDataArr);
                                 if (objDataArr != null && null != objDataArr[0])
                                 {
                                     codePage = int.Parse(objDataArr[0].ToString());

@@ -186,13 +186,13 @@ namespace PrinoVex.Recovery.Edb
                     Int16 iTemp = objReader.ReadInt16();
                     while (iTemp != 0 && objStream.Position < objStream.Length - 1)
                     {
-                        strbName.Append(Char.ConvertFromUtf32(iTemp));
+                        strbName.Append((char)iTemp);
                         iTemp = objReader.ReadInt16();
                     }
                     string strTemp = strbName.ToString();
-                    // The UTF-16 name replaces the single-byte one only when it is pure ASCII, so
-                    // a non-ASCII UTF-16 name is discarded.
-                    if (IsASCII(strTemp))
+                    // The UTF-16 name replaces the single-byte one only when it is pure ASCII and
+                    // not empty, so a non-ASCII or empty UTF-16 name is discarded.
+                    if (strTemp != "" && IsASCII(strTemp))
                     {
                         p_strName = strTemp;
                     }
@@ -246,7 +246,7 @@ namespace PrinoVex.Recovery.Edb
 
                             while (iTemp != 0 && objStream.Position < objStream.Length - 1)
                             {
-                                strbName.Append(Char.ConvertFromUtf32(iTemp));
+                                strbName.Append((char)iTemp);
                                 iTemp = objReader.ReadInt16();
                             }
                             p_strEmail = strbName.ToString();
@@ -257,10 +257,13 @@ namespace PrinoVex.Recovery.Edb
                             {
                                 strbName.Length = 0;
 
-                                iTemp = objReader.ReadInt16();
+                                if (objStream.Position < objStream.Length - 1)
+                                {
+                                    iTemp = objReader.ReadInt16();
+                                }
                                 while (iTemp != 0 && objStream.Position < objStream.Length - 1)
                                 {
-                                    strbName.Append(Char.ConvertFromUtf32(iTemp));
+                                    strbName.Append((char)iTemp);
                                     iTemp = objReader.ReadInt16();
                                 }
                                 p_strEmail = strbName.ToString();
@@ -297,7 +300,7 @@ namespace PrinoVex.Recovery.Edb
 
                             while (iTemp != 0 && objStream.Position < objStream.Length - 1)
                             {
-                                strbName.Append(Char.ConvertFromUtf32(iTemp));
+                                strbName.Append((char)iTemp);
                                 iTemp = objReader.ReadInt16();
                             }
                             p_strEmail = strbName.ToString();
@@ -332,7 +335,7 @@ namespace PrinoVex.Recovery.Edb
                     // runs past the buffer.
                     while (iTemp != 0 && objStream.Position < objStream.Length - 1)
                     {
-                        strbName.Append(Char.ConvertFromUtf32(iTemp));
+                        strbName.Append((char)iTemp);
                         iTemp = objReader.ReadInt16();
                     }
                     p_strEmail = strbName.ToString();

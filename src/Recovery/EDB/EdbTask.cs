@@ -594,12 +594,11 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strValue = arrArray[0].ToString();
                                             // The column holds hex text. It is turned into bytes
-                                            // and decoded as ASCII, so any byte above 127 becomes
-                                            // '?' in strBody. The raw bytes are kept in
-                                            // bytArrMessageBody.
+                                            // and decoded as UTF-8 into strBody. The raw bytes are
+                                            // kept in bytArrMessageBody.
                                             bytArrMessageBody = EdbHelper.HexStringToByteArray(strValue);
-                                            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-                                            strBody = asciiEncoding.GetString(bytArrMessageBody);
+                                            UTF8Encoding utf8Encoding = new UTF8Encoding();
+                                            strBody = utf8Encoding.GetString(bytArrMessageBody);
                                         }
                                         catch (Exception e)
                                         {
@@ -917,8 +916,8 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             string strValue = arrArray[0].ToString();
                                             byte[] btBody = EdbHelper.HexStringToByteArray(strValue);
-                                            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-                                            strBody = asciiEncoding.GetString(btBody);
+                                            UTF8Encoding utf8Encoding = new UTF8Encoding();
+                                            strBody = utf8Encoding.GetString(btBody);
                                         }
                                         catch (Exception e)
                                         {

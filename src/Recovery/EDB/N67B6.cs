@@ -32,11 +32,12 @@ namespace PrinoVex.Recovery.Edb
                 ms.Position = 4;
                 intStartPos = 5;
                 int nameLen = br.ReadByte();
+                // A sender with an empty name may still carry an address.
+                objFrom = new EdbRecipient();
                 if (nameLen > 0)
                 {
                     string[] strarr;
                     
-                    objFrom = new EdbRecipient();
                     objFrom.strName = encoding.GetString(p_btData, intStartPos, nameLen);
                 }
 
@@ -54,8 +55,6 @@ namespace PrinoVex.Recovery.Edb
                     emailLen = intEmailLenBytes;
                     byte[] btEmail = br.ReadBytes(emailLen);
                     string strEmail = encoding.GetString(btEmail);
-                    // When nameLen is 0, objFrom is still null here, so this assignment throws and
-                    // the method returns false.
                     if (strEmail.Contains("@") && strEmail.Contains("."))
                         objFrom.strEmail = strEmail;
                 }
@@ -136,13 +135,14 @@ namespace PrinoVex.Recovery.Edb
                 ms.Position = 4;
                 intStartPos = 5;
                 int nameLen = br.ReadByte();
+                // A sender with an empty name may still carry an address.
+                objFrom = new EdbRecipient();
                 if (nameLen > 0)
                 {
                     string[] strarr;
-                    objFrom = new EdbRecipient();
-                    // A Unicode code page is swapped for 28591, so single-byte names are not
-                    // decoded as UTF-16 pairs.
-                    if (encoding.EncodingName.StartsWith("Unicode"))
+                    // A Unicode code page other than UTF-8 (65001) is swapped for 28591, so
+                    // single-byte names are not decoded as UTF-16 pairs.
+                    if (encoding.EncodingName.StartsWith("Unicode") && encoding.CodePage != 65001)
                     {
                         encoding = Encoding.GetEncoding(28591);
                     }

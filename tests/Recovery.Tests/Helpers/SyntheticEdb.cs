@@ -113,6 +113,15 @@ namespace PrinoVex.Recovery.Tests.Helpers
         internal static byte[] Id(string p_strHex) { return E.Hex(p_strHex); }
 
         /// <summary>
+        /// The values of an item's row in a table (its N67b0 is the item id), for a customization
+        /// to change.
+        /// </summary>
+        internal static Dictionary<string, object> ItemRow(E p_objEdb, string p_strTable, string p_strId)
+        {
+            return p_objEdb.Find(p_strTable).Values.Single(v => v.Item2.ContainsKey("N67b0") && ((byte[])v.Item2["N67b0"]).SequenceEqual(Id(p_strId))).Item2;
+        }
+
+        /// <summary>
         /// Writes the private store (or, with p_blPublic, the public store) for a page size.
         /// p_objCustomize may add rows before the file is saved.
         /// </summary>
