@@ -152,6 +152,71 @@ namespace PrinoVex.Recovery.Tests
         }
 
         [Fact]
+        public void Appointment_CyrillicSubject_AndAnAttendeeWithWideCharacters()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                Dictionary<string, object> l_dicRow = SyntheticEdb.ItemRow(w, "Msg", SyntheticEdb.AppointmentId);
+                l_dicRow.Remove("Se1d");
+                l_dicRow["S70"] = "\u0412\u0441\u0442\u0440\u0435\u0447\u0430";
+                l_dicRow["N67b4"] = SyntheticEdb.Recipients(1, "Bob \u9234\uD83D\uDE00", "bob@example.com");
+            });
+            EdbEngine.VerifyUnicode = false;
+            try
+            {
+                EdbCalendar l_objAppointment;
+                Assert.True(Folder(ScanMailbox(l_strPath), SyntheticEdb.CalendarId).GetCalendar(SyntheticEdb.AppointmentId, out l_objAppointment));
+                Assert.Equal("\u0412\u0441\u0442\u0440\u0435\u0447\u0430", l_objAppointment.Subject);
+                Assert.Equal("bob@example.com", l_objAppointment.Attendees.Cast<Jaldenex.Prinovex.net.Attendee>().Single().EmailID);
+            }
+            finally
+            {
+                EdbEngine.VerifyUnicode = true;
+            }
+        }
+
+        [Fact]
+        public void Contact_LaterAddressColumnKeepsAValidAddress_AndAChildNameOfTenOrMoreBytes()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                w.Find("FolderTemplate").Columns.Add(new E.Column { Id = 275, Name = "S8013", Type = E.Text });
+                w.Find("FolderTemplate").Columns.Add(new E.Column { Id = 276, Name = "MS3a58", Type = E.Text });
+                Dictionary<string, object> l_dicRow = SyntheticEdb.ItemRow(w, "Msg", SyntheticEdb.ContactId);
+                l_dicRow["S8013"] = "Erin at work";
+                l_dicRow["MS3a58"] = new byte[] { 0x0C, 0x1A }.Concat(Encoding.ASCII.GetBytes("ChristopherAnn")).ToArray();
+            });
+            EdbContact l_objContact;
+            Assert.True(Folder(ScanMailbox(l_strPath), SyntheticEdb.ContactsId).GetContact(SyntheticEdb.ContactId, out l_objContact));
+            Assert.Equal("erin@example.com", l_objContact.Email1Address);
+            Assert.Equal("Christopher,Ann", l_objContact.Children);
+        }
+
+        [Fact]
+        public void PublicContact_WithoutABusinessCity_KeepsItsPostalCode()
+        {
+            const string l_strFolderId = "0100000000000202", l_strContactId = "0100000000001010";
+            string l_strPath = SyntheticEdb.Create(8192, true, w =>
+            {
+                w.Find("FolderTemplate").Columns.Add(new E.Column { Id = 278, Name = "S80db", Type = E.Text });
+                w.Find("FolderTemplate").Columns.Add(new E.Column { Id = 277, Name = "S80e1", Type = E.Text });
+                w.AddRow("Folders", E.Hex("7F000000A0"), SyntheticEdb.Row("Q6748", SyntheticEdb.Id(l_strFolderId), "Q6749", SyntheticEdb.Id("0100000000000006"),
+                    "L3601", 1, "S3001", "Public Contacts", "S3613", "IPF.Contact"));
+                w.AddTable("1-202", "FolderTemplate");
+                w.AddRow("1-202", E.Hex("7F000000A1"), SyntheticEdb.Row("Q6748", SyntheticEdb.Id(l_strFolderId), "N67b0", SyntheticEdb.Id(l_strContactId), "S1a", "IPM.Contact", "Se1d", "Pat"));
+                w.AddRow("Msg", E.Hex("7F" + l_strContactId + "08"), SyntheticEdb.Row("N67b0", SyntheticEdb.Id(l_strContactId), "Q6748", SyntheticEdb.Id(l_strFolderId),
+                    "S1a", "IPM.Contact", "S3a06", "Pat", "S80e1", "12345"));
+            });
+            EdbEngine l_objEngine = Open(l_strPath);
+            Assert.True(l_objEngine.InitPublicStore());
+            EdbFolder l_objFolder = (EdbFolder)((EDBPublicFolder)EDBPublicFolder.hshEDBPublicFolder[0]).PublicFolders[l_strFolderId];
+            l_objFolder.GetFolderItems();
+            EdbContact l_objContact;
+            Assert.True(l_objFolder.GetContact(l_strContactId, out l_objContact));
+            Assert.Equal("12345", l_objContact.BusinessAddressPostalCode);
+        }
+
+        [Fact]
         public void TaggedBitColumn_SetsHasAttachment()
         {
             string l_strPath = SyntheticEdb.Create(8192, false, w => w.Find("FolderTemplate").Columns.Single(c => c.Name == "Be1b").Id = 300);

@@ -233,10 +233,11 @@ namespace PrinoVex.Recovery.Edb
         #region Methods
 
         /// <summary>
-        /// Encodes as UTF-16 little-endian and checks the high byte of the first one or two
-        /// characters. It returns true only when those characters are below U+0100. For example,
-        /// "Ab" gives 41 00 62 00, so the result is true. An empty string encodes to no bytes and
-        /// returns false.
+        /// Encodes as UTF-16 little-endian and checks the bytes of the first one or two
+        /// characters. It returns true when those characters are below U+0100, or when one of
+        /// their bytes is not printable ASCII, as in Cyrillic or most CJK text, which therefore
+        /// cannot be ASCII text read as UTF-16. For example, "Ab" gives 41 00 62 00, so the result
+        /// is true. An empty string encodes to no bytes and returns false.
         /// </summary>
         bool IsUnicodeEncodingAlternate(string p_strText)
         {
@@ -252,6 +253,9 @@ namespace PrinoVex.Recovery.Edb
                     return true;
                 else if (coded.Length < 4 && coded.Length >= 1 && coded[1] == 0x00)
                     return true;
+                for (int i = 0; i < coded.Length && i < 4; i++)
+                    if (coded[i] < 0x20 || coded[i] > 0x7E)
+                        return true;
             }
             catch (Exception _err)
             {
@@ -460,16 +464,16 @@ namespace PrinoVex.Recovery.Edb
                     // read next word
                     delegateName.Length = 0;
                     // Next comes a UTF-16 copy of the name, ending in a zero word. It replaces the
-                    // byte-wise name only if all its characters are ASCII.
+                    // byte-wise name only if it is not empty and all its characters are ASCII.
                     short chTemp16 = brdrRtns.ReadInt16();
 
                     while (chTemp16 != 0x00 && !((strmRtns.Position + 2) > strmRtns.Length))
                     {
-                        delegateName.Append(char.ConvertFromUtf32(chTemp16));
+                        delegateName.Append((char)chTemp16);
                         chTemp16 = brdrRtns.ReadInt16();
                     }
                     string strUnicodeName = delegateName.ToString();
-                    if (IsASCII(strUnicodeName))
+                    if (strUnicodeName != "" && IsASCII(strUnicodeName))
                     {
                         p_strName = strUnicodeName;
                     }
@@ -505,7 +509,7 @@ namespace PrinoVex.Recovery.Edb
 
                             while (chTemp16 != 0x00 && !((strmRtns.Position + 2) > strmRtns.Length))
                             {
-                                delegateName.Append(char.ConvertFromUtf32(chTemp16));
+                                delegateName.Append((char)chTemp16);
                                 chTemp16 = brdrRtns.ReadInt16();
                             }
                             p_strEmail = delegateName.ToString();
@@ -518,7 +522,7 @@ namespace PrinoVex.Recovery.Edb
 
                                 while (chTemp16 != 0x00 && !((strmRtns.Position + 2) > strmRtns.Length))
                                 {
-                                    delegateName.Append(char.ConvertFromUtf32(chTemp16));
+                                    delegateName.Append((char)chTemp16);
                                     chTemp16 = brdrRtns.ReadInt16();
                                 }
                                 p_strEmail = delegateName.ToString();
@@ -549,7 +553,7 @@ namespace PrinoVex.Recovery.Edb
                                 delegateName.Length = 0;
                                 while (chTemp16 != 0x00 && !((strmRtns.Position + 2) > strmRtns.Length))
                                 {
-                                    delegateName.Append(char.ConvertFromUtf32(chTemp16));
+                                    delegateName.Append((char)chTemp16);
                                     chTemp16 = brdrRtns.ReadInt16();
                                 }
                                 p_strEmail = delegateName.ToString();
@@ -574,7 +578,7 @@ namespace PrinoVex.Recovery.Edb
 
                     while (chTemp16 != 0x00 && !((strmRtns.Position + 2) > strmRtns.Length))
                     {
-                        delegateName.Append(char.ConvertFromUtf32(chTemp16));
+                        delegateName.Append((char)chTemp16);
                         chTemp16 = brdrRtns.ReadInt16();
                     }
                     p_strEmail = delegateName.ToString();
@@ -1077,9 +1081,9 @@ namespace PrinoVex.Recovery.Edb
                                 #region S70: Show in CAL Subject
                                 case "S70":
                                     {
-                                        // Kept as read when its first characters are below U+0100.
-                                        // Otherwise it is replaced by the byte-wise ASCII
-                                        // reinterpretation.
+                                        // Kept as read when its first characters are below U+0100
+                                        // or are real UTF-16 text such as Cyrillic. Otherwise it is
+                                        // replaced by the byte-wise ASCII reinterpretation.
                                         Subject = arrColVal[0].ToString();
 
                                         // if encoding is ascii convert ascii to unicode
@@ -2233,7 +2237,7 @@ namespace PrinoVex.Recovery.Edb
                                             // attendee's Name. For example, "/O=ORG/CN=USER" gives
                                             // "USER". EmailID and AttendeeType stay at their
                                             // defaults.
-                                            if (null == m_arrAttendees)
+                                            if (null == m_arrAttendees || 0 == m_arrAttendees.Count)
                                             {
                                                 ArrayList arrColVal1 = null;
                                                 if (p_dictColVal.TryGetValue("S8058", out arrColVal1) && null != arrColVal1[0])

@@ -1024,9 +1024,8 @@ namespace PrinoVex.Recovery.Edb
                                     int intLenChild = 0;
                                     int intLengthChild1 = 0;
                                     // Each byte before the 0x1A marker gives a length for one
-                                    // name, and the names start right after the marker. The byte
-                                    // is formatted as hex and then parsed as decimal, so 0x12 is
-                                    // read as 12. The first length is reduced by one, and each
+                                    // name, and the names start right after the marker. The
+                                    // first length is reduced by one, and each
                                     // later one has the previous length subtracted. For example,
                                     // the bytes 04 1A 'T' 'o' 'm' 'A' 'n' 'n' give index 1, then 4
                                     // - 1 = 3 bytes "Tom", then a comma, and the remaining "Ann"
@@ -1035,12 +1034,12 @@ namespace PrinoVex.Recovery.Edb
                                     {
                                         if (intCount1 != 0)
                                         {
-                                            intLenChild = int.Parse(bytes[intCount1].ToString("x"));
+                                            intLenChild = bytes[intCount1];
                                             intLenChild = intLenChild - intLengthChild1;
                                         }
                                         else
                                         {
-                                            intLenChild = int.Parse(bytes[intCount1].ToString("x")) - 1;
+                                            intLenChild = bytes[intCount1] - 1;
                                         }
                                         Children = Children + System.Text.Encoding.UTF8.GetString(binReaderChildren.ReadBytes(intLenChild));
                                         Children = Children + ",";
@@ -1328,7 +1327,7 @@ namespace PrinoVex.Recovery.Edb
                                         Email2Address = arrColVal[0].ToString();
                                     break;
                                 case "S8013":
-                                    if ((Email1Address != null && !Email1Address.Contains("@")) || !string.IsNullOrEmpty(Email1Address))
+                                    if ((Email1Address != null && !Email1Address.Contains("@")) || string.IsNullOrEmpty(Email1Address))
                                         Email1Address = arrColVal[0].ToString();
                                     break;
                                 case "S8015":
@@ -1656,28 +1655,28 @@ namespace PrinoVex.Recovery.Edb
                     if (null == strBusinessAddressCity || "" == strBusinessAddressCity)
                         if (p_dictColVal.TryGetValue("S80db", out arrColVal))
                         {
-                            if (0 != arrColVal.Count)
+                            if (0 != arrColVal.Count && null != arrColVal[0])
                                 strBusinessAddressCity = arrColVal[0].ToString();
                         }
 
                     if (null == BusinessAddressPostalCode || "" == BusinessAddressPostalCode)
                         if (p_dictColVal.TryGetValue("S80e1", out arrColVal))
                         {
-                            if (0 != arrColVal.Count)
+                            if (0 != arrColVal.Count && null != arrColVal[0])
                                 BusinessAddressPostalCode = arrColVal[0].ToString();
                         }
 
                     if (null == BusinessAddressPostOfficeBox || "" == BusinessAddressPostOfficeBox)
                         if (p_dictColVal.TryGetValue("S80e2", out arrColVal))
                         {
-                            if (0 != arrColVal.Count)
+                            if (0 != arrColVal.Count && null != arrColVal[0])
                                 BusinessAddressPostOfficeBox = arrColVal[0].ToString();
                         }
 
                     if (null == strBusinessAddressState || "" == strBusinessAddressState)
                         if (p_dictColVal.TryGetValue("S80e8", out arrColVal))
                         {
-                            if (0 != arrColVal.Count)
+                            if (0 != arrColVal.Count && null != arrColVal[0])
                                 strBusinessAddressState = arrColVal[0].ToString();
                         }
                 }
@@ -1797,20 +1796,20 @@ namespace PrinoVex.Recovery.Edb
                                     Children = "";
                                     int intLenChild = 0;
                                     int intLengthChild1 = 0;
-                                    // Length bytes are read as hex digits parsed in decimal, then
-                                    // made relative to the previous length. See the worked example
+                                    // Length bytes are made relative to the previous length.
+                                    // See the worked example
                                     // in SetMessageTableFields, where 04 1A "TomAnn" gives
                                     // "Tom,Ann".
                                     for (intCount1 = 0; intCount1 < index; intCount1++)
                                     {
                                         if (intCount1 != 0)
                                         {
-                                            intLenChild = int.Parse(bytes[intCount1].ToString("x"));
+                                            intLenChild = bytes[intCount1];
                                             intLenChild = intLenChild - intLengthChild1;
                                         }
                                         else
                                         {
-                                            intLenChild = int.Parse(bytes[intCount1].ToString("x")) - 1;
+                                            intLenChild = bytes[intCount1] - 1;
                                         }
                                         Children = Children + System.Text.Encoding.UTF8.GetString(binReaderChildren.ReadBytes(intLenChild));
                                         Children = Children + ",";

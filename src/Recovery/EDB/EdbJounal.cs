@@ -1300,6 +1300,7 @@ namespace PrinoVex.Recovery.Edb
                 // Only Subject is copied from the row. A missing column or a null row throws, the
                 // exception is swallowed, and Subject keeps its previous value.
                 this.strSubject = p_dtRow["Subject"].ToString();
+                isSuccess = true;
             }
             catch
             {

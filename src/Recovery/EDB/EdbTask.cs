@@ -350,7 +350,7 @@ namespace PrinoVex.Recovery.Edb
                                              // "0.75" becomes 75. Anything that lands outside 0 to
                                              // 100 is reset to 0. If the parse fails, the value
                                              // set by an earlier code is kept.
-                                             PercentComplete = (int)((float.Parse(value)) * 100);
+                                             PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                              if (PercentComplete < 0 || PercentComplete > 100)
                                                  PercentComplete = 0;
                                         }
@@ -360,7 +360,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                              string value = arrArray[0].ToString();
-                                             PercentComplete = (int)((float.Parse(value)) * 100);
+                                             PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                              if (PercentComplete < 0 || PercentComplete > 100)
                                                  PercentComplete = 0;
                                         }
@@ -370,7 +370,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                              string value = arrArray[0].ToString();
-                                             PercentComplete = (int)((float.Parse(value)) * 100);
+                                             PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                              if (PercentComplete < 0 || PercentComplete > 100)
                                                  PercentComplete = 0;
                                         }
@@ -840,7 +840,7 @@ namespace PrinoVex.Recovery.Edb
                                             // The stored value is a fraction from 0 to 1, so "0.5"
                                             // becomes 50. Out-of-range results are reset to 0, and
                                             // a failed parse keeps the earlier value.
-                                            PercentComplete = (int)((float.Parse(value)) * 100);
+                                            PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                             if (PercentComplete < 0 || PercentComplete > 100)
                                                 PercentComplete = 0;
                                         }
@@ -850,7 +850,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                             string value = arrArray[0].ToString();
-                                            PercentComplete = (int)((float.Parse(value)) * 100);
+                                            PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                             if (PercentComplete < 0 || PercentComplete > 100)
                                                 PercentComplete = 0;
                                         }
@@ -860,7 +860,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                             string value = arrArray[0].ToString();
-                                            PercentComplete = (int)((float.Parse(value)) * 100);
+                                            PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                             if (PercentComplete < 0 || PercentComplete > 100)
                                                 PercentComplete = 0;
                                         }
@@ -870,7 +870,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                             string value = arrArray[0].ToString();
-                                            PercentComplete = (int)((float.Parse(value)) * 100);
+                                            PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                             if (PercentComplete < 0 || PercentComplete > 100)
                                                 PercentComplete = 0;
                                         }
@@ -880,7 +880,7 @@ namespace PrinoVex.Recovery.Edb
                                         try
                                         {
                                             string value = arrArray[0].ToString();
-                                            PercentComplete = (int)((float.Parse(value)) * 100);
+                                            PercentComplete = (int)Math.Round(double.Parse(value) * 100);
                                             if (PercentComplete < 0 || PercentComplete > 100)
                                                 PercentComplete = 0;
                                         }
@@ -1335,6 +1335,7 @@ namespace PrinoVex.Recovery.Edb
                 // Reading the Subject column from the indexer throws if the row has no such
                 // column, and the empty catch below absorbs that.
                 this.strSubject = p_dtRow["Subject"].ToString();
+                boolValue = true;
             }
             catch
             { 
