@@ -38,6 +38,11 @@ namespace ADOX
         }
 
         /// <summary>
+        /// The connect string of the database whose tables the catalog lists.
+        /// </summary>
+        public object ActiveConnection { get; set; }
+
+        /// <summary>
         /// Creates the database file named by "Data Source=" in the connect string; throws when
         /// it exists, as the library does.
         /// </summary>

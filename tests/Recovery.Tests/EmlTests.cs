@@ -61,6 +61,8 @@ namespace PrinoVex.Recovery.Tests
             MimeMessage l_objMail = MimeMessage.Load(l_strEml);
             Assert.Equal("From the STM file", l_objMail.Subject);
             Assert.Equal("Native MIME body", l_objMail.TextBody.Trim());
+            // The STM file is not held open after the extraction.
+            File.Open(Path.ChangeExtension(l_strPath, ".stm"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
     }
 }

@@ -217,6 +217,48 @@ namespace PrinoVex.Recovery.Tests
         }
 
         [Fact]
+        public void LongValueChunkOnTheNextLeaf_IsGathered()
+        {
+            EdbMessage l_objMessage;
+            Assert.True(Folder(ScanMailbox(SyntheticEdb.Create(4096, false, w => w.LvSeparatorsPastFirstKey = true)), SyntheticEdb.InboxId)
+                .GetMessageAsObject(SyntheticEdb.MailId, false, out l_objMessage));
+            Assert.Equal(SyntheticEdb.LongBody, l_objMessage.m_strMessageBody);
+        }
+
+        [Fact]
+        public void SeparatorKeyLongerThanTheSearchKey_LeadsToTheRightLeaf()
+        {
+            string l_strPath = SyntheticEdb.Create(4096, false, w =>
+            {
+                // Two large rows before the mail: the second, with an 11-byte key that sorts
+                // before the mail's 10-byte key, starts the mail's leaf.
+                string l_strPadding = new string('x', 1500);
+                w.AddRow("Msg", E.Hex("7F0100000000000FFF08"), SyntheticEdb.Row("S1a", "IPM.Note", "S1000", l_strPadding));
+                w.AddRow("Msg", E.Hex("7F0100000000001000000000"), SyntheticEdb.Row("S1a", "IPM.Note", "S1000", l_strPadding));
+            });
+            EdbMessage l_objMessage;
+            Assert.True(Folder(ScanMailbox(l_strPath), SyntheticEdb.InboxId).GetMessageAsObject(SyntheticEdb.MailId, false, out l_objMessage));
+            Assert.Equal("Quarterly report", l_objMessage.strSubject);
+        }
+
+        [Fact]
+        public void DictionaryEnumerator_SkipsAnEmptyDictionary_RestartsAfterReset_AndClearsWithoutKeyLists()
+        {
+            Dictionary<int, int>[] l_arrDicts = { new Dictionary<int, int> { { 1, 10 } }, new Dictionary<int, int>(), new Dictionary<int, int> { { 3, 30 } } };
+            PrinoVexDictEnum<int, int> l_objEnum = new PrinoVexDictEnum<int, int>(l_arrDicts);
+            for (int l_intPass = 0; l_intPass < 2; l_intPass++)
+            {
+                List<int> l_lstKeys = new List<int>();
+                while (l_objEnum.MoveNext())
+                    l_lstKeys.Add(((KeyValuePair<int, int>)l_objEnum.Current).Key);
+                Assert.Equal(new[] { 1, 3 }, l_lstKeys);
+                l_objEnum.Reset();
+            }
+            l_objEnum.Clear();
+            Assert.All(l_arrDicts, d => Assert.Empty(d));
+        }
+
+        [Fact]
         public void TaggedBitColumn_SetsHasAttachment()
         {
             string l_strPath = SyntheticEdb.Create(8192, false, w => w.Find("FolderTemplate").Columns.Single(c => c.Name == "Be1b").Id = 300);

@@ -92,6 +92,7 @@ namespace PrinoVex.Recovery.Tests
         {
             EdbMailbox l_objMailbox = ScanMailbox(SyntheticEdb.Create(p_intPageSize), true);
             Assert.True(EdbEngine.m_hshLeafPages.Count > 0);
+            Assert.All(EdbEngine.m_hshLeafPages.Values.Cast<LeafNodeDictionaryCollection<Oyster.Math.IntX, int>>(), c => Assert.Equal(c.m_arlLocalKeys[0].Count, c.Count));
             Assert.Equal(7, l_objMailbox.MailBoxFolders.Count);
             EdbMessage l_objMessage;
             Assert.True(Folder(l_objMailbox, SyntheticEdb.InboxId).GetMessageAsObject(SyntheticEdb.MailId, false, out l_objMessage));

@@ -240,7 +240,11 @@ namespace PrinoVex.Recovery.Edb
                     }
                 }
             }
-            catch (System.Exception objExp) { }
+            catch (System.Exception objExp)
+            {
+                EdbEngine.m_objLogFile.Error(objExp.Message);
+                EdbEngine.m_objLogFile.Error(objExp.StackTrace);
+            }
             // Leave the recursion path so sibling branches may reach this page again.
             m_setAdvancePath.Remove(p_intNodeId);
             return Childs;
@@ -640,15 +644,22 @@ namespace PrinoVex.Recovery.Edb
 
             try
             {
-                // Zeros are appended to a shorter local key so both hex strings have equal length,
+                // Zeros are appended to the shorter key so both hex strings have equal length,
                 // which makes the numeric comparison act like a byte-wise comparison. For example,
-                // "1A" against "1A05" becomes "1A00" against "1A05". A longer local key is left as
-                // it is.
+                // "1A" against "1A05" becomes "1A00" against "1A05".
                 if(p_strLocalPgKey.Length < p_strIndexKey.Length)
                     while (p_strLocalPgKey.Length != p_strIndexKey.Length)
                     {
                         p_strLocalPgKey = p_strLocalPgKey + "0";
                     }
+                // A padded search key that then equals the local key is still the smaller one,
+                // as the local key only adds bytes.
+                bool blIndexPadded = false;
+                while (p_strIndexKey.Length < p_strLocalPgKey.Length)
+                {
+                    p_strIndexKey = p_strIndexKey + "0";
+                    blIndexPadded = true;
+                }
 
                 IntX iIndex = IntX.Parse(p_strIndexKey, 16);
                 IntX ILocal = IntX.Parse(p_strLocalPgKey, 16);
@@ -659,7 +670,7 @@ namespace PrinoVex.Recovery.Edb
 
                 // This is true only when the separator is strictly greater. Equal keys give false,
                 // so the search moves on to the next record.
-                if (ILocal > iIndex)
+                if (ILocal > iIndex || (blIndexPadded && ILocal == iIndex))
                 {
                     blsGreater = true;
                 }

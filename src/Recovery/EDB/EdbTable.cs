@@ -105,9 +105,11 @@ namespace PrinoVex.Recovery.Edb
 
             try
             {
-                // The reader is static and shared by every table. Each Init opens a new one and
-                // replaces the previous one without closing it.
+                // The reader is static and shared by every table. Each Init closes the previous
+                // one and opens a new one.
                 this.m_arlPages = p_objLeafPgLst;
+                if (m_objEdbBinReader != null)
+                    m_objEdbBinReader.Close();
                 m_objEdbBinReader = new BinaryReader(new FileStream(EdbEngine.m_strEdbPath, FileMode.Open,
                     FileAccess.Read, FileShare.Read));
                 functionReturnValue = true;
@@ -1588,8 +1590,8 @@ namespace PrinoVex.Recovery.Edb
                                     {
                                         try
                                         {
-                                            objOrgColumn = (EdbColumn)m_hshAllColumns[iTagId];
-                                            p_hshOrgTable.Add(iTagId, GetColumnValue(btValue, objOrgColumn.m_strColType, blnCompressed));
+                                            // The gathered long value, not its four-byte id.
+                                            p_hshOrgTable.Add(iTagId, strValue);
                                         }
                                         catch (Exception ex)
                                         {
@@ -1612,8 +1614,7 @@ namespace PrinoVex.Recovery.Edb
                                         {
                                             try
                                             {
-                                                objOrgColumn = (EdbColumn)m_hshAllColumns[iTagId];
-                                                p_hshOrgTable.Add(iTagId, GetColumnValue(btValue, objOrgColumn.m_strColType, blnCompressed));
+                                                p_hshOrgTable.Add(iTagId, strValue);
                                             }
                                             catch (Exception ex2)
                                             {
@@ -2023,7 +2024,7 @@ namespace PrinoVex.Recovery.Edb
                     bool blnQueryStatus = GetLongLeafPageRecGivenIdxKey(p, ref strPageKey, ref objNewPlusTree,
                         ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                     // When the key is not on the expected leaf, the next pages in the chain are
-                    // tried, up to five more. The first miss ends the whole gather.
+                    // tried, up to five more, until one holds it. When none does, the gather ends.
                     if (!blnQueryStatus)
                     {
                         iNLVValueLen = 0;
@@ -2036,51 +2037,43 @@ namespace PrinoVex.Recovery.Edb
                             //The LV data may be spread out across more leaf pages, so
                             //look for it in up to 4 further LV Pages.
                             EdbEngine.m_objLogFile.Debug("Attempt 2 also failed!");
-                            break;
+                            iNLVValueLen = 0;
+                            strNLVData = "";
+                            objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
+                            blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
+                                ref strPageKey, ref objNewPlusTree, ref p_strColType,
+                                ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         }
-
-                        iNLVValueLen = 0;
-                        strNLVData = "";
-                        objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
-                        blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
-                            ref strPageKey, ref objNewPlusTree, ref p_strColType,
-                            ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         if (!blnQueryStatus)
                         {
                             EdbEngine.m_objLogFile.Debug("Attempt 3 also failed!");
-                            break;
+                            iNLVValueLen = 0;
+                            strNLVData = "";
+                            objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
+                            blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
+                                ref strPageKey, ref objNewPlusTree,
+                                ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         }
-
-                        iNLVValueLen = 0;
-                        strNLVData = "";
-                        objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
-                        blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
-                            ref strPageKey, ref objNewPlusTree,
-                            ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         if (!blnQueryStatus)
                         {
                             EdbEngine.m_objLogFile.Debug("Attempt 4 also failed!");
-                            break;
+                            iNLVValueLen = 0;
+                            strNLVData = "";
+                            objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
+                            blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
+                                ref strPageKey, ref objNewPlusTree,
+                                ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         }
-
-                        iNLVValueLen = 0;
-                        strNLVData = "";
-                        objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
-                        blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
-                            ref strPageKey, ref objNewPlusTree,
-                            ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         if (!blnQueryStatus)
                         {
                             EdbEngine.m_objLogFile.Debug("Attempt 5 also failed!");
-                            break;
+                            iNLVValueLen = 0;
+                            strNLVData = "";
+                            objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
+                            blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
+                                ref strPageKey, ref objNewPlusTree,
+                                ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         }
-
-                        iNLVValueLen = 0;
-                        strNLVData = "";
-                        objEdbPg = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objEdbPg.m_pgHead.NextPageNumber);
-                        blnQueryStatus = GetLongLeafPageRecGivenIdxKey(objEdbPg.m_pgHead.NextPageNumber,
-                            ref strPageKey, ref objNewPlusTree,
-                            ref p_strColType, ref f_blIsCompressed, out iNLVValueLen, out strNLVData);
                         if (!blnQueryStatus)
                         {
                             EdbEngine.m_objLogFile.Debug("Attempt 6 also failed!");
@@ -2239,6 +2232,8 @@ namespace PrinoVex.Recovery.Edb
                         {
                             EdbEngine.m_objLogFile.Debug("Msg found!!!");
                         }
+                        if (m_objEdbBinReader != null)
+                            m_objEdbBinReader.Close();
                         m_objEdbBinReader = new BinaryReader(new FileStream(EdbEngine.m_strEdbPath, 
                             FileMode.Open, FileAccess.Read, FileShare.Read));
                         // Advanced scan uses the leaf index built earlier, keyed by the record key

@@ -192,9 +192,9 @@ namespace PrinoVex.Recovery.Edb
                                 {
                                     m_objLogFile.Error(ex.Message);
                                     m_objLogFile.Error(ex.StackTrace);
-                                    // If Create throws, the code opens the existing file directly.
-                                    // It then drops every table the catalog object lists, so no
-                                    // rows from an earlier run remain.
+                                    // If Create throws, the code opens the existing file directly,
+                                    // opens the catalog on it too, then drops every table the
+                                    // catalog lists, so no rows from an earlier run remain.
                                     try
                                     {
                                         if (m_objConnection == null)
@@ -212,6 +212,7 @@ namespace PrinoVex.Recovery.Edb
                                         m_objLogFile.Error(e.StackTrace);
                                     }
                                     {
+                                        objcat.ActiveConnection = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + DBPath + ".mdb";
                                         t = objcat.Tables;
                                         for (int i = 0; i < t.Count; i++)
                                         {
@@ -508,6 +509,10 @@ namespace PrinoVex.Recovery.Edb
                                     m_objLogFile.Error("Error in inserting record :");
                                     m_objLogFile.Error("Table : " + TableId.ToString() + "\tkey : " + key.ToString() + "\tvalue : " + value.ToString());
                                 }
+                                // The pair is stored; the insert below would store it twice.
+                                if (blResult)
+                                    m_iTotalCount++;
+                                return blResult;
                             }
                         }
                         query = "insert into " + TableId + " values(?,?)";
@@ -539,6 +544,8 @@ namespace PrinoVex.Recovery.Edb
                 m_objLogFile.Debug(ex.Message);
                 m_objLogFile.Debug(ex.StackTrace);
             }
+            if (blResult)
+                m_iTotalCount++;
             return blResult;
         }
         #endregion
@@ -673,6 +680,7 @@ namespace PrinoVex.Recovery.Edb
                             }
                             arlLocalKeys.Add(reader.GetValue(0));
                         }
+                        reader.Close();
                         // The rows come from the table in no guaranteed order, so they are sorted
                         // here on every call. This makes each search read the whole table twice.
                         arlLocalKeys.Sort(new CustomComparer());
@@ -711,6 +719,7 @@ namespace PrinoVex.Recovery.Edb
                                 dictTable.TryGetValue(IntX.Parse(InputKey2, 16), out value2);
                             }
                         }
+                        reader.Close();
                     }
                     catch (Exception ex)
                     {
@@ -797,6 +806,7 @@ namespace PrinoVex.Recovery.Edb
                 {
                     arlTable.Add(reader.GetValue(1));
                 }
+                reader.Close();
             }
             catch (Exception ex)
             {
@@ -943,6 +953,7 @@ namespace PrinoVex.Recovery.Edb
                             }
                             sortedKeys.Add(reader.GetValue(0));
                         }
+                        reader.Close();
                         sortedKeys.Sort(new CustomComparer());
 
                         int Index = SearchKey(0, sortedKeys.Count - 1, sortedKeys, key);
@@ -973,6 +984,7 @@ namespace PrinoVex.Recovery.Edb
                                 dictTable.TryGetValue(IntX.Parse(InputKey2, 16), out value2);
                             }
                         }
+                        reader.Close();
                     }
                     catch (Exception ex)
                     {
@@ -1043,7 +1055,7 @@ namespace PrinoVex.Recovery.Edb
         {
             get
             {
-                // Changed only by Clear and Remove in the code here.
+                // Counted up by Add and down by Remove; Clear sets it to zero.
                 return m_iTotalCount;
             } 
         }

@@ -59,14 +59,12 @@ namespace PrinoVex.Recovery.Edb
                 retValue = m_IEnum.MoveNext();
                 if (retValue == false)
                 {
-                    // Only one step forward is taken per call, so an empty dictionary between two
-                    // filled ones ends the walk early. For example, with counts 2, 0, 3 the last
-                    // three items are never reached.
-                    if ((m_DictArrList.Length - m_iCurrentdict) > 1)
+                    // Steps forward past empty dictionaries until one yields an item, so with
+                    // counts 2, 0, 3 all five items are returned.
+                    while (retValue == false && (m_DictArrList.Length - m_iCurrentdict) > 1)
                     {
                         m_iCurrentdict++;
-                        // A null slot ends enumeration here; the index has already moved past it,
-                        // so later calls keep returning false.
+                        // A null slot yields nothing; the index moves past it.
                         if (m_DictArrList[m_iCurrentdict] != null)
                         {
                             m_IEnum = m_DictArrList[m_iCurrentdict].GetEnumerator();
@@ -88,14 +86,13 @@ namespace PrinoVex.Recovery.Edb
             return retValue;
         }
         /// <summary>
-        /// Sets the enumerator back to the first dictionary, but m_iCurrentdict is not reset. After
-        /// a full walk, the next MoveNext runs the first dictionary and then tries to step from the
-        /// old index.
+        /// Sets the enumerator and m_iCurrentdict back to the first dictionary.
         /// </summary>
         public void Reset()
         {
             try
             {
+                m_iCurrentdict = 0;
                 for (int i = 0; i < m_DictArrList.Length; i++)
                 {
                     // A null entry is treated as the end of the array, so later dictionaries are
@@ -121,8 +118,7 @@ namespace PrinoVex.Recovery.Edb
         }
         /// <summary>
         /// Empties every dictionary up to the first null slot, together with the matching companion
-        /// list. If the companion array is null, the first iteration throws and only the first
-        /// dictionary is cleared.
+        /// list when there is a companion array.
         /// </summary>
         public void Clear()
         {
@@ -134,7 +130,8 @@ namespace PrinoVex.Recovery.Edb
                     if (m_DictArrList[i] == null)
                         break;
                     m_DictArrList[i].Clear();
-                    m_arlArrayList[i].Clear();
+                    if (m_arlArrayList != null)
+                        m_arlArrayList[i].Clear();
                 }
 
             }

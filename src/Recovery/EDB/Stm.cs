@@ -66,6 +66,11 @@ namespace PrinoVex.Recovery.Edb
                 EdbEngine.m_objLogFile.Error(exp.Message);
                 EdbEngine.m_objLogFile.Error(exp.StackTrace);
             }
+            finally
+            {
+                if (objStreamReader != null)
+                    objStreamReader.Close();
+            }
             return blRet;
         }
         internal static bool ExtractAttachment(ref F3701 p_objstring, out byte[] f_btAttachmentData)
@@ -99,11 +104,16 @@ namespace PrinoVex.Recovery.Edb
                 EdbEngine.m_objLogFile.Error(exp.Message);
                 EdbEngine.m_objLogFile.Error(exp.StackTrace);
             }
+            finally
+            {
+                if (objStreamReader != null)
+                    objStreamReader.Close();
+            }
             return blRet;
         }
         /// <summary>
         /// Appends the bytes at the offset to the buffer, or creates the buffer when it is null.
-        /// Each call opens the file again by path. A read near end of file can return fewer bytes
+        /// Each call opens the file again by path and closes it. A read near end of file can return fewer bytes
         /// than asked, so the resized array keeps zeros at its tail.
         /// </summary>
         private static bool GetFragmentData(ulong p_ui64Offset, ulong p_ui64Size, ref byte[] p_btData)
@@ -132,6 +142,11 @@ namespace PrinoVex.Recovery.Edb
             {
                 EdbEngine.m_objLogFile.Error(exp.Message);
                 EdbEngine.m_objLogFile.Error(exp.StackTrace);
+            }
+            finally
+            {
+                if (objStreamReader != null)
+                    objStreamReader.Close();
             }
             return blRet;
         }

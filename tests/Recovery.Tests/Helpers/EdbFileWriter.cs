@@ -48,6 +48,11 @@ namespace PrinoVex.Recovery.Tests.Helpers
         private int m_intNextObjId = 10;
         private uint m_uiNextLid = 1;
         internal int LvChunkSize = 1000;
+        /// <summary>
+        /// Long-value branch separators one byte past the next leaf's first key, so a search for
+        /// that key lands on the leaf before it.
+        /// </summary>
+        internal bool LvSeparatorsPastFirstKey;
 
         internal EdbFileWriter(int p_intPageSize)
         {
@@ -347,6 +352,8 @@ namespace PrinoVex.Recovery.Tests.Helpers
             {
                 PutPage(l_arrPages[i], p_intObjId, 0x2 | p_intExtraFlags, l_lstLeaves[i], i > 0 ? l_arrPages[i - 1] : 0, i + 1 < l_arrPages.Length ? l_arrPages[i + 1] : 0);
                 byte[] l_btSeparator = i + 1 < l_lstLeaves.Count ? l_lstFirstKeys[i + 1] : new byte[0];
+                if (LvSeparatorsPastFirstKey && (p_intExtraFlags & 0x80) != 0 && l_btSeparator.Length > 0)
+                    l_btSeparator = l_btSeparator.Concat(new byte[] { 0xFF }).ToArray();
                 l_lstBranch.Add(BitConverter.GetBytes((ushort)l_btSeparator.Length).Concat(l_btSeparator).Concat(BitConverter.GetBytes(l_arrPages[i])).ToArray());
             }
             return PutPage(l_intRoot, p_intObjId, 0x5 | p_intExtraFlags, l_lstBranch, 0, 0);
