@@ -63,6 +63,14 @@ namespace PrinoVex.Recovery.Tests
             Assert.Equal("Native MIME body", l_objMail.TextBody.Trim());
             // The STM file is not held open after the extraction.
             File.Open(Path.ChangeExtension(l_strPath, ".stm"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+
+            // Without an STM path, the one beside the EDB is used, whatever the case of ".EDB".
+            Reset();
+            string l_strUpper = Path.ChangeExtension(l_strPath, ".EDB");
+            File.Copy(l_strPath, l_strUpper);
+            Assert.True(EdbEngine.CreateEdbInstance(l_strUpper, "").InitPrivateStore());
+            Assert.True(Folder((EdbMailbox)EdbMailbox.hshMailbox[SyntheticEdb.MailboxId], SyntheticEdb.InboxId).GetMessageAsEML(l_strId, false, out l_strEml));
+            Assert.Equal("From the STM file", MimeMessage.Load(l_strEml).Subject);
         }
     }
 }

@@ -156,6 +156,33 @@ namespace PrinoVex.Recovery.Tests
         }
 
         [Fact]
+        public void Scan_WhileTheScanReportIsLocked_ReportsTheError()
+        {
+            string l_strReport = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Advance_Scan_report.csv");
+            using (System.IO.File.Open(l_strReport, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None))
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(4096), false, SCAN_FAILED))
+            {
+                Assert.False(l_objForm.m_btnSavePdf.Enabled);
+            }
+        }
+
+        [Fact]
+        public void SelectingTheRoot_KeepsTheShownFolder()
+        {
+            using (Frmain l_objForm = Scan(SyntheticEdb.Create(8192)))
+            {
+                MailBoxTab l_objTab = ShowFolder(l_objForm, "Inbox", 2);
+                OutlookView l_objView = l_objForm.m_objOutlookView;
+                l_objView.folderTree.SelectedNode = l_objView.folderTree.Nodes[0];
+                FieldInfo l_objBusy = typeof(OutlookView).GetField("m_bPopulatingItems", BindingFlags.NonPublic | BindingFlags.Instance);
+                WaitFor(() => !(bool)l_objBusy.GetValue(l_objView));
+                Stopwatch l_objWatch = Stopwatch.StartNew();
+                WaitFor(() => l_objWatch.ElapsedMilliseconds > 300);
+                Assert.Same(l_objTab, Find<MailBoxTab>(l_objForm));
+            }
+        }
+
+        [Fact]
         public void TickingAFolder_KeepsItsIdUnderTheMailbox()
         {
             using (Frmain l_objForm = Scan(SyntheticEdb.Create(4096)))

@@ -113,15 +113,16 @@ namespace PrinoVex.Recovery.Edb
                             m_objLogFile.Debug("Exchange version : 2010");
                             break;
                         default:
-                            // An unknown page size throws here, but the catch below swallows it,
-                            // so the caller only receives null.
+                            // An unknown page size throws here; the catch below logs it, and the
+                            // caller receives null.
                             throw new EdbException(0xE000040A, "Unknown EDB file format with Size " + EdbFileHeader.m_intPageSize.ToString());
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                m_objLogFile.Error(ex.Message);
+                m_objLogFile.Error(ex.StackTrace);
             }
             return objRetVal;
         }
@@ -162,9 +163,10 @@ namespace PrinoVex.Recovery.Edb
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                m_objLogFile.Error(ex.Message);
+                m_objLogFile.Error(ex.StackTrace);
             }
             return objRetVal;
         }
@@ -418,6 +420,7 @@ namespace PrinoVex.Recovery.Edb
                     }
                     else
                     {
+                        l_bolRetVal = false;
                         m_objLogFile.Error(p_strTableName + " table not found");
                     }
                 }

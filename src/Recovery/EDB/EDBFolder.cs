@@ -262,6 +262,8 @@ namespace PrinoVex.Recovery.Edb
             {
                 EdbEngine.m_objLogFile.Error(e.Message + " MessageIndex : " + p_strMessageIndex );
                 EdbEngine.m_objLogFile.Error(e.StackTrace);
+                // The marker must not outlive a failed lookup, or the index could not be read again.
+                EdbMessage.m_hshMessageMap.Remove(p_strMessageIndex);
             }
             return blResult;
         }
@@ -349,6 +351,7 @@ namespace PrinoVex.Recovery.Edb
             {
                 EdbEngine.m_objLogFile.Error(e.Message + " MessageIndex : " + p_strMessageIndex);
                 EdbEngine.m_objLogFile.Error(e.StackTrace);
+                EdbMessage.m_hshMessageMap.Remove(p_strMessageIndex);
             }
             return blResult;
         }
@@ -637,6 +640,7 @@ namespace PrinoVex.Recovery.Edb
             {
                 EdbEngine.m_objLogFile.Error(e.Message);
                 EdbEngine.m_objLogFile.Error(e.StackTrace);
+                EdbTask.m_hshTaskMap.Remove(p_strMessageIndex);
             }
             return blResult;
         }
@@ -841,10 +845,6 @@ namespace PrinoVex.Recovery.Edb
                 {
                     throw new EdbException(3758096489u, "Could not find view table : " + strTableName + "for table name " + strFolderName);
                 }
-                FolderIdToMailboxMap.Remove(strFolderID);
-                // Clearing the map after each folder keeps a table from one read from being
-                // returned for a later folder.
-                hshFidDatatableMap.Clear();
             }
             catch (EdbException e)
             {
@@ -858,6 +858,10 @@ namespace PrinoVex.Recovery.Edb
             }
             finally
             {
+                FolderIdToMailboxMap.Remove(strFolderID);
+                // Clearing the map after each folder, read or not, keeps a table from one read
+                // from being returned for a later folder.
+                hshFidDatatableMap.Clear();
                 // m_dtabItems is overwritten even on failure. A failed load therefore sets it to
                 // null, and later Get calls skip the view-table details.
                 m_dtabItems = dtabResult;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Text.RegularExpressions;
 using Oyster.Math;
 using log4net;
 
@@ -87,9 +88,8 @@ namespace PrinoVex.Recovery.Edb
                 string strFileName;
                 strFolderPath = Path.GetDirectoryName(p_strEdbPath);
                 strFileName = Path.GetFileName(p_strEdbPath);
-                // Replace is case sensitive, so a name ending in ".EDB" keeps its extension and
-                // the STM path then equals the EDB path.
-                strFileName = strFileName.Replace(".edb", ".stm");
+                // The replacement ignores case, so "PRIV1.EDB" gives "PRIV1.stm".
+                strFileName = Regex.Replace(strFileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
 
                 // GetDirectoryName returns an empty string for a bare file name, which gives a
                 // path rooted at "\" rather than a relative one.
@@ -130,7 +130,7 @@ namespace PrinoVex.Recovery.Edb
                 string strFileName;
                 strFolderPath = Path.GetDirectoryName(p_strEdbPath);
                 strFileName = Path.GetFileName(p_strEdbPath);
-                strFileName = strFileName.Replace(".edb", ".stm");
+                strFileName = Regex.Replace(strFileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
 
                 Stm.strStmPath = (strFolderPath + @"\" + strFileName);
             }

@@ -6,6 +6,7 @@ namespace PrinoVex.Recovery.Edb
     using System;
     using System.Collections;
     using System.IO;
+    using System.Text.RegularExpressions;
     using PrinoVex;
     internal class Edb2007 : EdbEngine
     {
@@ -61,9 +62,9 @@ namespace PrinoVex.Recovery.Edb
                 string directoryName = Path.GetDirectoryName(p_strEdbPath);
                 string fileName = Path.GetFileName(p_strEdbPath);
                 // The ".stm" path is derived by text replacement, so "store.edb" in "D:\data"
-                // becomes "D:\data\store.stm". Replace is case-sensitive: "STORE.EDB" keeps its
-                // name and the path then points back at the .edb file.
-                fileName = fileName.Replace(".edb", ".stm");
+                // becomes "D:\data\store.stm". The replacement ignores case, so "STORE.EDB"
+                // becomes "STORE.stm".
+                fileName = Regex.Replace(fileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
                 Stm.strStmPath = directoryName + @"\" + fileName;
             }
             XmlConfigurator.Configure();
@@ -90,7 +91,7 @@ namespace PrinoVex.Recovery.Edb
             {
                 string directoryName = Path.GetDirectoryName(p_strEdbPath);
                 string fileName = Path.GetFileName(p_strEdbPath);
-                fileName = fileName.Replace(".edb", ".stm");
+                fileName = Regex.Replace(fileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
                 Stm.strStmPath = directoryName + @"\" + fileName;
             }
             XmlConfigurator.Configure();

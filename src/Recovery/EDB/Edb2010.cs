@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Security.Cryptography;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace PrinoVex.Recovery.Edb
 {
@@ -77,14 +78,14 @@ namespace PrinoVex.Recovery.Edb
             else
             {
                 // An empty or null STM path means the STM file is assumed to sit next to the EDB
-                // file. For example, D:\db\priv1.edb becomes D:\db\priv1.stm. Replace is
-                // case-sensitive and replaces every ".edb" in the file name, not only the
+                // file. For example, D:\db\priv1.edb becomes D:\db\priv1.stm. The replacement
+                // ignores case and replaces every ".edb" in the file name, not only the
                 // extension.
                 string strParentDir =
                     System.IO.Path.GetDirectoryName(p_strEdbPath);
                 string strChildFileName =
                     System.IO.Path.GetFileName(p_strEdbPath);
-                strChildFileName = strChildFileName.Replace(".edb", ".stm");
+                strChildFileName = Regex.Replace(strChildFileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
                 Stm.strStmPath = strParentDir + "\\" + strChildFileName;
             }
 
@@ -127,7 +128,7 @@ namespace PrinoVex.Recovery.Edb
                     System.IO.Path.GetDirectoryName(p_strEdbPath);
                 string strChildFileName =
                     System.IO.Path.GetFileName(p_strEdbPath);
-                strChildFileName = strChildFileName.Replace(".edb", ".stm");
+                strChildFileName = Regex.Replace(strChildFileName, @"\.edb", ".stm", RegexOptions.IgnoreCase);
                 Stm.strStmPath = strParentDir + "\\" + strChildFileName;
             }
 

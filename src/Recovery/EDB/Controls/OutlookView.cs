@@ -998,7 +998,7 @@ namespace PrinoVex.Recovery.EDB.Controls
             }
             catch (Exception)
             {
-               
+                m_strMessage = "An Error was encountered while scanning the edb file.";
             }
             finally
             {
@@ -1011,7 +1011,7 @@ namespace PrinoVex.Recovery.EDB.Controls
 
         /// <summary>
         /// Runs on the UI thread, so the tree is built here rather than in DoWork. The message is
-        /// null if the worker threw before setting it.
+        /// the failure message if the worker threw.
         /// </summary>
         private void scanEdbThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -1065,6 +1065,9 @@ namespace PrinoVex.Recovery.EDB.Controls
         private void objPopulateThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             folderTree.Enabled = true;
+            // A node without a folder, such as the root, leaves the shown tab as it is.
+            if (!(e.Result is bool) || !(bool)e.Result)
+                return;
             MailBoxTab userMailboxTab = new MailBoxTab(m_strSelectedNodePath);
             try
             {
@@ -1162,7 +1165,7 @@ namespace PrinoVex.Recovery.EDB.Controls
 
             if (objSelectedNode != null)
             {
-                populateData(objSelectedNode);
+                e.Result = populateData(objSelectedNode);
             }
             else
             {
