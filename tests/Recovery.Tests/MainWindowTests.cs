@@ -172,12 +172,8 @@ namespace PrinoVex.Recovery.Tests
             using (Frmain l_objForm = Scan(SyntheticEdb.Create(8192)))
             {
                 MailBoxTab l_objTab = ShowFolder(l_objForm, "Inbox", 2);
-                OutlookView l_objView = l_objForm.m_objOutlookView;
-                l_objView.folderTree.SelectedNode = l_objView.folderTree.Nodes[0];
-                FieldInfo l_objBusy = typeof(OutlookView).GetField("m_bPopulatingItems", BindingFlags.NonPublic | BindingFlags.Instance);
-                WaitFor(() => !(bool)l_objBusy.GetValue(l_objView));
-                Stopwatch l_objWatch = Stopwatch.StartNew();
-                WaitFor(() => l_objWatch.ElapsedMilliseconds > 300);
+                l_objForm.m_objOutlookView.folderTree.SelectedNode = l_objForm.m_objOutlookView.folderTree.Nodes[0];
+                WaitFor(() => l_objForm.m_lblStatus.Text == "");
                 Assert.Same(l_objTab, Find<MailBoxTab>(l_objForm));
             }
         }

@@ -1065,9 +1065,14 @@ namespace PrinoVex.Recovery.EDB.Controls
         private void objPopulateThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             folderTree.Enabled = true;
-            // A node without a folder, such as the root, leaves the shown tab as it is.
+            // A node without a folder, such as the root, leaves the shown tab as it is and clears
+            // the "Populating items..." status.
             if (!(e.Result is bool) || !(bool)e.Result)
+            {
+                if (PopulateFolderItemsEvent != null)
+                    PopulateFolderItemsEvent("");
                 return;
+            }
             MailBoxTab userMailboxTab = new MailBoxTab(m_strSelectedNodePath);
             try
             {
