@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Oyster.Math;
 
@@ -25,7 +24,7 @@ namespace PrinoVex.Recovery.Edb
 
         #region Constructor 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]internal B_PlusTree()
+        internal B_PlusTree()
         {
            // The file is opened read-only with shared read, so other readers of the same database
            // are not blocked.
@@ -40,7 +39,7 @@ namespace PrinoVex.Recovery.Edb
         /// Gathers leaf pages under the root, then fills gaps through sibling links. It returns
         /// null only if the first step throws before a list exists.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]internal System.Collections.ArrayList TraverseBTree(int p_intRootId)
+        internal System.Collections.ArrayList TraverseBTree(int p_intRootId)
         {
             System.Collections.ArrayList objLeafPages = null;
 
@@ -63,16 +62,16 @@ namespace PrinoVex.Recovery.Edb
         #endregion
 
         //This function wont be called anywhere
-        [MethodImpl(MethodImplOptions.NoInlining)]private ArrayList ReadParentOfLeaf(int p_intPage)
+        private ArrayList ReadParentOfLeaf(int p_intPage)
         {
             System.Collections.ArrayList arlChildeLeaf = null;
 
             int intParentCount = 1;
-            int intReadBytes = 8; // Common page key size 
-            Int16 ui16CommonPgKeySize = 0;
-            Int16 ui16RecordOffSet = 0;
-            Int16 ui16TagFlg = 0;
-            byte[] btSize = new byte[4];
+            int intReadBytes = 8; // Tag 1, counted from the end of the page body
+            Int16 i16RecOff = 0;
+            Int16 i16Size = 0;
+            Int16 i16TagFlg = 0;
+            byte[] btTag = new byte[4];
 
             try{
                 arlChildeLeaf = new ArrayList();
@@ -84,15 +83,13 @@ namespace PrinoVex.Recovery.Edb
                 while (intParentCount < ObjEdbPage.m_pgHead.TagMicFree)
                 {
                     objBrPageBody.BaseStream.Seek(EdbFileHeader.m_intPgBodySize - intReadBytes, SeekOrigin.Begin);
-                    btSize = objBrPageBody.ReadBytes(4);
+                    btTag = objBrPageBody.ReadBytes(4);
 
-                    ui16CommonPgKeySize = 0;
-
-                    if (EdbTable.ScanPageTag(ref btSize, out ui16CommonPgKeySize, out ui16TagFlg, out ui16RecordOffSet))
+                    if (EdbTable.ScanPageTag(ref btTag, out i16RecOff, out i16TagFlg, out i16Size))
                     {
-                        if (ui16CommonPgKeySize < EdbFileHeader.m_intPageSize && ui16CommonPgKeySize > 0)
+                        if (i16RecOff < EdbFileHeader.m_intPageSize && i16RecOff > 0)
                         {
-                            BranchRecord objBrRec = GetBranchPageRecord(ref btPageBody, ui16CommonPgKeySize, ref ui16TagFlg, ui16RecordOffSet);
+                            BranchRecord objBrRec = GetBranchPageRecord(ref btPageBody, i16RecOff, ref i16TagFlg, i16Size);
                             EdbPage objChildPage = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objBrRec.m_intChildPgNo);
 
                             if ((objChildPage.m_pgHead.Flags & EdbPageType.LEAF_PAGE) == EdbPageType.LEAF_PAGE)
@@ -118,7 +115,7 @@ namespace PrinoVex.Recovery.Edb
         /// leaves that no branch record points at. It returns false only when an exception was
         /// logged.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]internal bool TraverseLinkList(ref System.Collections.ArrayList p_objPglst)
+        internal bool TraverseLinkList(ref System.Collections.ArrayList p_objPglst)
         {
             bool blIsTravExec = false;
             try
@@ -168,15 +165,15 @@ namespace PrinoVex.Recovery.Edb
 
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]private ArrayList ReadBranchPageAdvance(int p_intNodeId)
+        private ArrayList ReadBranchPageAdvance(int p_intNodeId)
         {
             ArrayList Childs = null;
             int intLeafCount = 1;
-            int intReadBytes = 8; // Common page key size 
-            Int16 ui16CommonPgKeySize = 0;
-            Int16 ui16RecordOffSet = 0;
-            Int16 ui16TagFlg = 0;
-            byte[] btSize = new byte[4];
+            int intReadBytes = 8; // Tag 1, counted from the end of the page body
+            Int16 i16RecOff = 0;
+            Int16 i16Size = 0;
+            Int16 i16TagFlg = 0;
+            byte[] btTag = new byte[4];
 
             // A page already on the current recursion path yields an empty list, so a child link
             // that points back to an ancestor cannot recurse forever. The page is removed again
@@ -207,18 +204,15 @@ namespace PrinoVex.Recovery.Edb
                         // at 1 skips tag 0 and begins at tag 1. For example, with a body size of
                         // B, the first read is at B-8 and the next at B-12.
                         objBrPageBody.BaseStream.Seek(EdbFileHeader.m_intPgBodySize - intReadBytes, SeekOrigin.Begin);
-                        btSize = objBrPageBody.ReadBytes(4);
+                        btTag = objBrPageBody.ReadBytes(4);
 
-                        ui16CommonPgKeySize = 0;
-
-                        if (EdbTable.ScanPageTag(ref btSize, out ui16CommonPgKeySize, out ui16TagFlg, out ui16RecordOffSet))
+                        if (EdbTable.ScanPageTag(ref btTag, out i16RecOff, out i16TagFlg, out i16Size))
                         {
-                            // The first out value is passed to GetBranchPageRecord as the record
-                            // offset, so it must point inside the page. Zero is also rejected,
-                            // which skips empty tags.
-                            if (ui16CommonPgKeySize < EdbFileHeader.m_intPageSize && ui16CommonPgKeySize > 0)
+                            // The record offset must point inside the page. Zero is also
+                            // rejected, which skips empty tags.
+                            if (i16RecOff < EdbFileHeader.m_intPageSize && i16RecOff > 0)
                             {
-                                BranchRecord objBrRec = GetBranchPageRecord(ref pageBody, ui16CommonPgKeySize, ref ui16TagFlg, ui16RecordOffSet);
+                                BranchRecord objBrRec = GetBranchPageRecord(ref pageBody, i16RecOff, ref i16TagFlg, i16Size);
                                 EdbPage objChildPage = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objBrRec.m_intChildPgNo);
                                 // A child flagged as root, or lacking the LEAF flag, is treated as
                                 // another branch and read recursively. Only children with the
@@ -254,16 +248,16 @@ namespace PrinoVex.Recovery.Edb
         /// Descends to the first leaf, collects that leaf and its next-linked siblings, and signals
         /// callers through the by-ref unwind flag.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]private ArrayList ReadBranchPage(int p_intNodeId, ref bool p_boolisUnwind)
+        private ArrayList ReadBranchPage(int p_intNodeId, ref bool p_boolisUnwind)
         {
             ArrayList Childs = null;
 
             int intLeafCount = 1;
-            int intReadBytes = 8; // Common page key size 
-            Int16 ui16CommonPgKeySize = 0;
-            Int16 ui16RecordOffSet = 0;
-            Int16 ui16TagFlg = 0;
-            byte[] btSize = new byte[4];
+            int intReadBytes = 8; // Tag 1, counted from the end of the page body
+            Int16 i16RecOff = 0;
+            Int16 i16Size = 0;
+            Int16 i16TagFlg = 0;
+            byte[] btTag = new byte[4];
 
             // Same re-entry guard as the advance scan, but with its own set, so the two walks do
             // not block each other.
@@ -291,7 +285,7 @@ namespace PrinoVex.Recovery.Edb
                     HashSet<int> setLinkedPages = new HashSet<int> { p_intNodeId };
                     // HashSet.Add both records the page and ends the walk when a next link
                     // repeats, so a looping chain cannot spin forever.
-                    while (objEdbPage.m_pgHead.NextPageNumber != 0 && setLinkedPages.Add((int)objEdbPage.m_pgHead.NextPageNumber))
+                    while (objEdbPage.m_pgHead.NextPageNumber != 0 && setLinkedPages.Add(objEdbPage.m_pgHead.NextPageNumber))
                     {
                         if ((objEdbPage.m_pgHead.Flags & EdbPageType.LEAF_PAGE) == EdbPageType.LEAF_PAGE)
                         {
@@ -309,15 +303,13 @@ namespace PrinoVex.Recovery.Edb
                     while (intLeafCount < objEdbPage.m_pgHead.TagMicFree)
                     {
                         objBrPageBody.BaseStream.Seek(EdbFileHeader.m_intPgBodySize - intReadBytes, SeekOrigin.Begin);
-                        btSize = objBrPageBody.ReadBytes(4);
+                        btTag = objBrPageBody.ReadBytes(4);
 
-                        ui16CommonPgKeySize = 0;
-
-                        if (EdbTable.ScanPageTag(ref btSize, out ui16CommonPgKeySize, out ui16TagFlg, out ui16RecordOffSet))
+                        if (EdbTable.ScanPageTag(ref btTag, out i16RecOff, out i16TagFlg, out i16Size))
                         {
-                            if (ui16CommonPgKeySize < EdbFileHeader.m_intPageSize && ui16CommonPgKeySize > 0)
+                            if (i16RecOff < EdbFileHeader.m_intPageSize && i16RecOff > 0)
                             {
-                                BranchRecord objBrRec = GetBranchPageRecord(ref pageBody, ui16CommonPgKeySize, ref ui16TagFlg, ui16RecordOffSet);
+                                BranchRecord objBrRec = GetBranchPageRecord(ref pageBody, i16RecOff, ref i16TagFlg, i16Size);
                                 EdbPage objChildPage = EdbHelper.GetEdbPageInstance(m_objEdbBinReader, objBrRec.m_intChildPgNo);
 
                                 if ((objChildPage.m_pgHead.Flags & EdbPageType.ROOT_PAGE) == EdbPageType.ROOT_PAGE || (objChildPage.m_pgHead.Flags & EdbPageType.LEAF) != EdbPageType.LEAF)
@@ -342,7 +334,7 @@ namespace PrinoVex.Recovery.Edb
                                     // through next links, because only that first child is reached
                                     // by a branch record. Contains keeps a page from being added
                                     // twice.
-                                    while (objChildPage.m_pgHead.NextPageNumber != 0 && setLinkedChildPages.Add((int)objChildPage.m_pgHead.NextPageNumber))
+                                    while (objChildPage.m_pgHead.NextPageNumber != 0 && setLinkedChildPages.Add(objChildPage.m_pgHead.NextPageNumber))
                                     {
                                         if ((objChildPage.m_pgHead.Flags & EdbPageType.LEAF_PAGE) == EdbPageType.LEAF_PAGE)
                                         {
@@ -387,7 +379,7 @@ namespace PrinoVex.Recovery.Edb
         /// Reads one branch record at the given offset: an optional common key size, the local key
         /// and the child page number. Any failure is rethrown as an EdbException.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]private BranchRecord GetBranchPageRecord(ref byte[] p_btPageBody, int p_intRecOffset, ref short p_i16TagFlg, short p_i16Size)
+        private BranchRecord GetBranchPageRecord(ref byte[] p_btPageBody, int p_intRecOffset, ref short p_i16TagFlg, short p_i16Size)
         {
             System.IO.Stream objPageBodyStream = null;
             System.IO.BinaryReader objPageBr = null;
@@ -427,8 +419,7 @@ namespace PrinoVex.Recovery.Edb
 
                 // The key becomes uppercase hex with no separators. For example, the bytes 1A 02
                 // give "1A02", two characters per byte.
-                pbytLocalKey = new byte[objBrchRecord.m_ui16LocalPgKeySz];
-                pbytLocalKey = objPageBr.ReadBytes((int)objBrchRecord.m_ui16LocalPgKeySz);
+                pbytLocalKey = objPageBr.ReadBytes(objBrchRecord.m_ui16LocalPgKeySz);
                 objBrchRecord.m_strLocalPgKey = BitConverter.ToString(pbytLocalKey);
 
                 objBrchRecord.m_strLocalPgKey = objBrchRecord.m_strLocalPgKey.Replace("-", "");
@@ -449,7 +440,7 @@ namespace PrinoVex.Recovery.Edb
             return objBrchRecord;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]private EdbPage GetEdbPageInstance(int p_intPgNum)
+        private EdbPage GetEdbPageInstance(int p_intPgNum)
         {
 
             EdbPage objEdbPage = new EdbPage();
@@ -490,7 +481,7 @@ namespace PrinoVex.Recovery.Edb
         /// Returns the page number of the leaf whose key range should hold the search key, or 0
         /// when none is found.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]internal int SearchLeafPage(int p_intBranchPgNo, ref string p_strSearchKey)
+        internal int SearchLeafPage(int p_intBranchPgNo, ref string p_strSearchKey)
         {
 
             int intLeafPage = 0;
@@ -498,15 +489,15 @@ namespace PrinoVex.Recovery.Edb
             EdbPage objEdbPage;
             // This starts at 4, unlike the leaf scans, so tag 0 is read and supplies the page's
             // common key.
-            int pintBrnchPgReadBytes = 4; //Common page key size 
+            int pintBrnchPgReadBytes = 4; // Tag 0, counted from the end of the page body
 
             string pstrCommonKey = "";
 
-            Int16 ui16CommonPgKeySize = 0;
-            Int16 ui16RecordOffSet = 0;
-            Int16 ui16TagFlg = 0;
+            Int16 i16RecOff = 0;
+            Int16 i16Size = 0;
+            Int16 i16TagFlg = 0;
 
-            byte[] btSize = new byte[4];
+            byte[] btTag = new byte[4];
 
             // A branch already on the search path returns 0, the same value as "no leaf found".
             if (!m_setSearchPath.Add(p_intBranchPgNo))
@@ -532,13 +523,13 @@ namespace PrinoVex.Recovery.Edb
                     {
                         objBrPageBody.BaseStream.Seek(EdbFileHeader.m_intPgBodySize - pintBrnchPgReadBytes, SeekOrigin.Begin);
 
-                        btSize = objBrPageBody.ReadBytes(4);
+                        btTag = objBrPageBody.ReadBytes(4);
 
-                        if (EdbTable.ScanPageTag(ref btSize, out ui16CommonPgKeySize, out ui16TagFlg, out ui16RecordOffSet))
+                        if (EdbTable.ScanPageTag(ref btTag, out i16RecOff, out i16TagFlg, out i16Size))
                         {
                             // There is no zero check here, because tag 0 may legitimately sit at
                             // offset 0. An offset past the page ends the scan.
-                            if (ui16CommonPgKeySize < EdbFileHeader.m_intPageSize)
+                            if (i16RecOff < EdbFileHeader.m_intPageSize)
                             {
 
                                 BranchRecord objBrRec = null;
@@ -550,7 +541,7 @@ namespace PrinoVex.Recovery.Edb
                                     
                                     if ((objEdbPage.m_pgHead.Flags & EdbPageType.ROOT_PAGE) != EdbPageType.ROOT_PAGE)
                                     {
-                                        pstrCommonKey = GetCommonPageKey(ref pageBody, ui16CommonPgKeySize, ui16TagFlg, ui16RecordOffSet);
+                                        pstrCommonKey = GetCommonPageKey(ref pageBody, i16RecOff, i16TagFlg, i16Size);
                                     }
                                 }
                                 else
@@ -558,7 +549,7 @@ namespace PrinoVex.Recovery.Edb
 
                                     string pstrCompCommonKey = "";
 
-                                    objBrRec = GetBranchPageRecord(ref pageBody, ui16CommonPgKeySize, ref ui16TagFlg, ui16RecordOffSet);
+                                    objBrRec = GetBranchPageRecord(ref pageBody, i16RecOff, ref i16TagFlg, i16Size);
                                     // The last tag with an empty local key has no bound to compare
                                     // against, so the search always goes down its child.
                                     if (objBrRec.m_strLocalPgKey == "" && intNodeCount == objEdbPage.m_pgHead.TagMicFree - 1)
@@ -578,7 +569,7 @@ namespace PrinoVex.Recovery.Edb
                                         //-->
                                         //--> Does it have a common page key.
                                         //-->
-                                        if ((ui16TagFlg & EdbPageTagFlag.SHRINK) == EdbPageTagFlag.SHRINK)
+                                        if ((i16TagFlg & EdbPageTagFlag.SHRINK) == EdbPageTagFlag.SHRINK)
                                         {
                                             // Each byte is two hex characters, so a common size of
                                             // 3 takes the first 6 characters of the page's common
@@ -638,7 +629,7 @@ namespace PrinoVex.Recovery.Edb
         /// Compares two hex key strings as big unsigned numbers using IntX. A parse error is
         /// rethrown as an EdbException with both keys in the message.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]private bool IsSearchKeyGreaterThanLocalPageKey(string p_strIndexKey, string p_strLocalPgKey)
+        private bool IsSearchKeyGreaterThanLocalPageKey(string p_strIndexKey, string p_strLocalPgKey)
         {
             bool blsGreater = false;
 
@@ -696,12 +687,12 @@ namespace PrinoVex.Recovery.Edb
         /// Reads p_i16Size bytes at the offset and returns them as uppercase hex with no dashes.
         /// p_i16TagFlg is not read.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]internal string GetCommonPageKey(ref byte[] p_btPageBody, int p_intRecOffset, short p_i16TagFlg, short p_i16Size)
+        internal string GetCommonPageKey(ref byte[] p_btPageBody, int p_intRecOffset, short p_i16TagFlg, short p_i16Size)
         {
             System.IO.Stream objPageBodyStream = null;
             System.IO.BinaryReader objPageBr = null;
             string pstrCmnPgKey = null;
-            byte[] pbytLocalKey = null;
+            byte[] pbytCommonKey = null;
 
             try
             {
@@ -710,9 +701,8 @@ namespace PrinoVex.Recovery.Edb
 
                 objPageBr.BaseStream.Seek(p_intRecOffset, SeekOrigin.Begin);
 
-                pbytLocalKey = new byte[p_i16Size];
-                pbytLocalKey = objPageBr.ReadBytes((int)p_i16Size);
-                pstrCmnPgKey = BitConverter.ToString(pbytLocalKey);
+                pbytCommonKey = objPageBr.ReadBytes(p_i16Size);
+                pstrCmnPgKey = BitConverter.ToString(pbytCommonKey);
                 pstrCmnPgKey = pstrCmnPgKey.Replace("-", "");
             }
             catch (System.Exception objExp)
@@ -731,7 +721,7 @@ namespace PrinoVex.Recovery.Edb
         /// <summary>
         /// Closes the file reader the constructor opened, if it still exists.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]~B_PlusTree()
+        ~B_PlusTree()
         {
             if (m_objEdbBinReader != null)
             {
@@ -759,7 +749,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         /// <param name="p_intErrorCode">Error Code</param>
         /// <param name="p_strErrorMsg">Error Message corresponding to error code</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]public EdbException(uint p_intErrorCode, string p_strErrorMsg)
+        public EdbException(uint p_intErrorCode, string p_strErrorMsg)
             : base(p_strErrorMsg)
         {
             m_uintErrorCode = p_intErrorCode;

@@ -9,8 +9,7 @@ namespace PrinoVex.Recovery.Edb {
         public int Compare(object x, object y) {
             // Both values are parsed as base-16 big integers, so "ff" sorts after "a" regardless
             // of string length.
-            int c = _comparer.Compare((object)Oyster.Math.IntX.Parse(x.ToString(), 16), (object)Oyster.Math.IntX.Parse(y.ToString(), 16));
-            return c;
+            return _comparer.Compare(Oyster.Math.IntX.Parse(x.ToString(), 16), Oyster.Math.IntX.Parse(y.ToString(), 16));
         }
         public CustomComparer() {
             _comparer = new System.Collections.Comparer(System.Globalization.CultureInfo.CurrentCulture);

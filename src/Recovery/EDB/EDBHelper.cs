@@ -277,14 +277,6 @@ namespace PrinoVex.Recovery.Edb
             return EdbMessage.LzfuDecoderVersion2(p_btIn, out p_strOut);
         }
 
-        /// <summary>
-        /// Older name of LzfuDecoderVersion2.
-        /// </summary>
-        internal static bool lzfuDecoder(byte[] p_btIn, out string p_strOut)
-        {
-            return EdbMessage.LzfuDecoderVersion2(p_btIn, out p_strOut);
-        }
-
         internal static void searchSpecifiedChars(ref Stream p_objStream, ref BinaryReader p_objReader, ref SearchCriteria p_objCriteria)
         {
             EdbCalendar.searchSpecifiedChars(ref p_objStream, ref p_objReader, ref p_objCriteria);

@@ -1151,13 +1151,13 @@ namespace PrinoVex.Recovery.Edb
             byte[] btKey = null;
             byte[] btData = null;
             MemoryStream objStream = new MemoryStream(objEdbPg.pageBody);
-            MemoryStream objStream1 = null;
+            MemoryStream objRecordStream = null;
             BinaryReader objBinRead = new BinaryReader(objStream);
-            BinaryReader objBinRead1 = null;
-            string[] strStr2 = null;
+            BinaryReader objRecordReader = null;
+            string[] strVarValues = null;
             string[] strValues = null;
             Hashtable hshOrgTable = null;
-            Hashtable hshTemp1 = null;
+            Hashtable hshTaggedValues = null;
             int i32DDHOff = 0;
             byte ui8LastFixedColumnId = 0;
             ushort ui16NoOfVarCols = 0;
@@ -1186,32 +1186,32 @@ namespace PrinoVex.Recovery.Edb
                 }
                 objBinRead.BaseStream.Seek(p_intRecOffset, SeekOrigin.Begin); //REcord offset + size of tag
                 btRecord = objBinRead.ReadBytes(p_i16Size);
-                objStream1 = new MemoryStream(btRecord);
-                objBinRead1 = new BinaryReader(objStream1);
+                objRecordStream = new MemoryStream(btRecord);
+                objRecordReader = new BinaryReader(objRecordStream);
 
                 if (EdbFileHeader.m_intPageSize == 32 * 1024 || EdbFileHeader.m_intPageSize == 16 * 1024)
                 {
-                    ushort ui16Tag = objBinRead1.ReadUInt16();
+                    ushort ui16Tag = objRecordReader.ReadUInt16();
                     p_i16TagFlg = (short)GetPageTagFlag(ref ui16Tag);
-                    objBinRead1.BaseStream.Position = objBinRead1.BaseStream.Position - 2;
+                    objRecordReader.BaseStream.Position = objRecordReader.BaseStream.Position - 2;
                 }
 
                 // Deleted (defunct) rows are skipped before any key or column data is read.
                 if ((p_i16TagFlg & 0x2) == 0x2)
                 {
                     //if defunct bit set, return back
-                    objBinRead1.Close();
+                    objRecordReader.Close();
                     EdbEngine.m_objLogFile.Debug("Defunct record");
                     return functionReturnValue;
                 }
 
                 if ((p_i16TagFlg & 0x4) == 0x4) // v value
                 {
-                    i16CommonKeyPrefix = (short)(objBinRead1.ReadInt16() & 0x1FFF);
+                    i16CommonKeyPrefix = (short)(objRecordReader.ReadInt16() & 0x1FFF);
                 }
 
                 //read the common page key value
-                i16CommonKeySuffix = objBinRead1.ReadInt16();
+                i16CommonKeySuffix = objRecordReader.ReadInt16();
                 i16CommonKeySuffix &= (short)(0x1FFF);
                 // Masking with 0x1FFF leaves a value from 0 to 8191, so this check never fires.
                 if (i16CommonKeySuffix < 0)
@@ -1219,12 +1219,12 @@ namespace PrinoVex.Recovery.Edb
                     //This indicates record corruption.
                     throw new EdbException(0xE0000004U, "Invalid key-size value in record");
                 }
-                btKey = objBinRead1.ReadBytes(i16CommonKeySuffix);
-                ui8LastFixedColumnId = objBinRead1.ReadByte();
+                btKey = objRecordReader.ReadBytes(i16CommonKeySuffix);
+                ui8LastFixedColumnId = objRecordReader.ReadByte();
                 // The last variable column id minus 127 gives the number of variable columns. A
                 // record with no variable columns stores 127, which gives 0.
-                ui16NoOfVarCols = (ushort)(objBinRead1.ReadByte() + 1 - 128);
-                ui16VarOff = objBinRead1.ReadUInt16();
+                ui16NoOfVarCols = (ushort)(objRecordReader.ReadByte() + 1 - 128);
+                ui16VarOff = objRecordReader.ReadUInt16();
 
                 if ((p_i16TagFlg & 0x4) == 0x4) // v value
                 {
@@ -1238,11 +1238,11 @@ namespace PrinoVex.Recovery.Edb
                 }
 
                 //Save State
-                EntryBegOffset = objBinRead1.BaseStream.Position;
+                EntryBegOffset = objRecordReader.BaseStream.Position;
 
                 if (ui16NoOfVarCols > 0)
                 {
-                    strStr2 = GetVariableColumnValues(ref objBinRead1, ref objTempEdbTable,
+                    strVarValues = GetVariableColumnValues(ref objRecordReader, ref objTempEdbTable,
                                                 ref i32DDHOff, ref ui16VarOff, ref ui16NoOfVarCols);
                 }
 
@@ -1251,23 +1251,23 @@ namespace PrinoVex.Recovery.Edb
                 if (ui16NoOfVarCols <= 0)
                 {
                     i32DDHOff = (i32DDHOff + ui16VarOff);
-                    objBinRead1.BaseStream.Position = i32DDHOff;
+                    objRecordReader.BaseStream.Position = i32DDHOff;
                 }
                 else
                 {
-                    i32DDHOff = (int)objBinRead1.BaseStream.Position;
+                    i32DDHOff = (int)objRecordReader.BaseStream.Position;
                 }
 
                 //Tagged column offset begins here.
                 if (i32DDHOff < p_i16Size)
                 {
-                    hshTemp1 = GetTaggedColumnValues(ref objBinRead1, ref objTempEdbTable, ref hshOrgTable, ref p_i16Size);
+                    hshTaggedValues = GetTaggedColumnValues(ref objRecordReader, ref objTempEdbTable, ref hshOrgTable, ref p_i16Size);
                 }
 
                 strValues = new string[objTempEdbTable.m_intColCnt];
 
                 //Re-Position, to get the fixed column values
-                objBinRead1.BaseStream.Seek(EntryBegOffset, SeekOrigin.Begin);
+                objRecordReader.BaseStream.Seek(EntryBegOffset, SeekOrigin.Begin);
 
                 int iVarColCount = 0;
                 // The loop walks the template's sorted ids. Fixed values are read in sequence, so
@@ -1279,15 +1279,15 @@ namespace PrinoVex.Recovery.Edb
 
                     if (objColumn.m_blIsTagged)
                     {
-                        if (hshTemp1 == null)
+                        if (hshTaggedValues == null)
                         {
                             // With no tagged section, every tagged column gets the text "Null",
                             // not its default.
                             strValues[iColIdx] = "Null";
                         }
-                        else if (hshTemp1.Contains(objColumn.m_i32ColOrder))
+                        else if (hshTaggedValues.Contains(objColumn.m_i32ColOrder))
                         {
-                            strValues[iColIdx] = hshTemp1[objColumn.m_i32ColOrder].ToString();
+                            strValues[iColIdx] = hshTaggedValues[objColumn.m_i32ColOrder].ToString();
                         }
                         else
                         {
@@ -1303,58 +1303,58 @@ namespace PrinoVex.Recovery.Edb
                         switch (objColumn.m_strColType)
                         {
                             case "JET_coltypBit":
-                                byte ui8BitVal = objBinRead1.ReadByte();
+                                byte ui8BitVal = objRecordReader.ReadByte();
                                 if (ui8BitVal == 0x00)
                                     strValues[iColIdx] = "false";
                                 else
                                     strValues[iColIdx] = "true";
                                 break;
                             case "JET_coltypUnsignedByte":
-                                ui8BitVal = objBinRead1.ReadByte();
+                                ui8BitVal = objRecordReader.ReadByte();
                                 strValues[iColIdx] = ui8BitVal.ToString();
                                 break;
                             case "JET_coltypShort":
-                                short i16ColVal = objBinRead1.ReadInt16();
+                                short i16ColVal = objRecordReader.ReadInt16();
                                 strValues[iColIdx] = i16ColVal.ToString();
                                 break;
                             case "JET_coltypLong":
-                                int i32ColVal = objBinRead1.ReadInt32();
+                                int i32ColVal = objRecordReader.ReadInt32();
                                 strValues[iColIdx] = i32ColVal.ToString();
                                 break;
                             case "JET_coltypCurrency":
-                                long i64ColVal = objBinRead1.ReadInt64();
+                                long i64ColVal = objRecordReader.ReadInt64();
                                 strValues[iColIdx] = i64ColVal.ToString();
                                 break;
                             case "JET_coltypIEEESingle":
-                                float fColVal = objBinRead1.ReadSingle();
+                                float fColVal = objRecordReader.ReadSingle();
                                 strValues[iColIdx] = fColVal.ToString();
                                 break;
                             case "JET_coltypIEEEDouble":
-                                double dColValIEEE = objBinRead1.ReadDouble();
+                                double dColValIEEE = objRecordReader.ReadDouble();
                                 strValues[iColIdx] = dColValIEEE.ToString();
                                 break;
                             case "JET_coltypDateTime":
-                                i64ColVal = objBinRead1.ReadInt64();
+                                i64ColVal = objRecordReader.ReadInt64();
                                 // Date columns hold a Windows FILETIME in 100-ns ticks, converted
                                 // to local time here.
                                 DateTime dtDateTime = DateTime.FromFileTime(i64ColVal);
                                 strValues[iColIdx] = dtDateTime.ToString();
                                 break;
                             case "JET_coltypUnsignedLong":
-                                uint ui32ColVal = objBinRead1.ReadUInt32();
+                                uint ui32ColVal = objRecordReader.ReadUInt32();
                                 strValues[iColIdx] = ui32ColVal.ToString();
                                 break;
                             case "JET_coltypLongLong":
-                                i64ColVal = objBinRead1.ReadInt64();
+                                i64ColVal = objRecordReader.ReadInt64();
                                 strValues[iColIdx] = i64ColVal.ToString();
                                 break;
                             case "JET_coltypGUID":
-                                byte[] i64GuidType = objBinRead1.ReadBytes(objColumn.m_i32Length);
+                                byte[] i64GuidType = objRecordReader.ReadBytes(objColumn.m_i32Length);
                                 Guid f_objGuid = new Guid(i64GuidType);
                                 strValues[iColIdx] = f_objGuid.ToString();
                                 break;
                             case "JET_coltypUnsignedShort":
-                                ushort ui16ColVal = objBinRead1.ReadUInt16();
+                                ushort ui16ColVal = objRecordReader.ReadUInt16();
                                 strValues[iColIdx] = ui16ColVal.ToString();
                                 break;
                             case "JET_coltypBinary":
@@ -1369,7 +1369,7 @@ namespace PrinoVex.Recovery.Edb
                                     //Variable column.
                                     if (iVarColCount < ui16NoOfVarCols)
                                     {
-                                        strValues[iColIdx] = strStr2[iVarColCount];
+                                        strValues[iColIdx] = strVarValues[iVarColCount];
                                         iVarColCount += 1;
                                     }
                                     else
@@ -1386,12 +1386,12 @@ namespace PrinoVex.Recovery.Edb
                                     // Fixed binary columns take exactly the declared length. Fixed
                                     // text of the declared length is skipped, which keeps later
                                     // fixed values aligned.
-                                    btData = objBinRead1.ReadBytes(objColumn.m_i32Length);
+                                    btData = objRecordReader.ReadBytes(objColumn.m_i32Length);
                                     strValues[iColIdx] = BitConverter.ToString(btData).Replace("-", "");
                                 }
                                 else
                                 {
-                                    objBinRead1.BaseStream.Position = objBinRead1.BaseStream.Position + objColumn.m_i32Length;
+                                    objRecordReader.BaseStream.Position = objRecordReader.BaseStream.Position + objColumn.m_i32Length;
                                 }
                                 break;
                             default:
@@ -1455,8 +1455,8 @@ namespace PrinoVex.Recovery.Edb
             }
             finally
             {
-                if (objBinRead1 != null)
-                    objBinRead1.Close();
+                if (objRecordReader != null)
+                    objRecordReader.Close();
             }
             return functionReturnValue;
         }
@@ -2124,8 +2124,8 @@ namespace PrinoVex.Recovery.Edb
             MemoryStream objStream = null;
             BinaryReader objBinRead = null;
             byte[] btRecord = null;
-            MemoryStream objStream1 = null;
-            BinaryReader objBinRead1 = null;
+            MemoryStream objRecordStream = null;
+            BinaryReader objRecordReader = null;
             string strData = null;
             byte[] btCommonKeyPrefix;
             short i16CommonKeyPrefix = 0;
@@ -2139,28 +2139,28 @@ namespace PrinoVex.Recovery.Edb
                 objBinRead = new BinaryReader(objStream);
                 objBinRead.BaseStream.Seek(p_intRecOffset, SeekOrigin.Begin); //REcord offset + size of tag
                 btRecord = objBinRead.ReadBytes(p_i16Size);
-                objStream1 = new MemoryStream(btRecord);
-                objBinRead1 = new BinaryReader(objStream1);
+                objRecordStream = new MemoryStream(btRecord);
+                objRecordReader = new BinaryReader(objRecordStream);
 
                 if (EdbFileHeader.m_intPageSize == 32 * 1024 || EdbFileHeader.m_intPageSize == 16 * 1024)
                 {
-                    ushort ui16Tag = objBinRead1.ReadUInt16();
+                    ushort ui16Tag = objRecordReader.ReadUInt16();
                     p_i16TagFlg = (short)GetPageTagFlag(ref ui16Tag);
-                    objBinRead1.BaseStream.Position = objBinRead1.BaseStream.Position - 2;
+                    objRecordReader.BaseStream.Position = objRecordReader.BaseStream.Position - 2;
                 }
 
                 if ((p_i16TagFlg & 0x4) == 0x4) // v value
-                    i16CommonKeyPrefix = (short)(objBinRead1.ReadInt16());
+                    i16CommonKeyPrefix = (short)(objRecordReader.ReadInt16());
 
-                i16CommonKeySuffix = (short)(objBinRead1.ReadInt16());
+                i16CommonKeySuffix = (short)(objRecordReader.ReadInt16());
                 i16CommonKeySuffix &= (short) (0x1FFF);
                 // The key is skipped. Everything after it up to the record size is the chunk data.
-                objBinRead1.BaseStream.Position = objBinRead1.BaseStream.Position + i16CommonKeySuffix;
+                objRecordReader.BaseStream.Position = objRecordReader.BaseStream.Position + i16CommonKeySuffix;
 
                 if ((p_i16TagFlg & 0x4) == 0x4) // v value
-                    btCommonKeyPrefix = objBinRead1.ReadBytes(p_i16Size - 4 - i16CommonKeySuffix);
+                    btCommonKeyPrefix = objRecordReader.ReadBytes(p_i16Size - 4 - i16CommonKeySuffix);
                 else
-                    btCommonKeyPrefix = objBinRead1.ReadBytes(p_i16Size - 2 - i16CommonKeySuffix);
+                    btCommonKeyPrefix = objRecordReader.ReadBytes(p_i16Size - 2 - i16CommonKeySuffix);
 
                 if (p_strColtype == "JET_coltypLongBinary" || p_strColtype == "JET_coltypBinary")
                 {

@@ -780,7 +780,7 @@ namespace PrinoVex.Recovery.Edb
                                     string strBodyContent;
                                     // The RTF is kept only if the decoder reports success.
                                     // Decoding errors are swallowed, and strRTFBody stays unset.
-                                    if (EdbHelper.lzfuDecoder(btData, out strBodyContent))
+                                    if (EdbHelper.LzfuDecoderVersion2(btData, out strBodyContent))
                                     {
                                         strRTFBody = strBodyContent;
                                     }
@@ -1161,8 +1161,7 @@ namespace PrinoVex.Recovery.Edb
                         # endregion 
                     }
                     # region Process if body is zero
-                    // The fallback runs after all columns are read. It uses LzfuDecoderVersion2,
-                    // and the older variant uses lzfuDecoder.
+                    // The fallback runs after all columns are read.
                     if (strBody == null || strBody == "")
                     {
                         ArrayList arrArray = null;

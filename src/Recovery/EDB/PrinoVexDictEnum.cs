@@ -20,7 +20,6 @@ namespace PrinoVex.Recovery.Edb
         public PrinoVexDictEnum(Dictionary<TKey, TValue>[] p_dictArray)
         {
             m_IEnum = null;
-            m_DictArrList = null;
             m_DictArrList = p_dictArray;
             m_iCurrentdict = 0;
         }
@@ -31,8 +30,7 @@ namespace PrinoVex.Recovery.Edb
         public PrinoVexDictEnum(Dictionary<TKey, TValue>[] p_dictArray, ArrayList[] p_arlLocalkeys)
         {
             m_IEnum = null;
-            m_DictArrList = null;
-            this.m_DictArrList = p_dictArray;
+            m_DictArrList = p_dictArray;
             m_iCurrentdict = 0;
             m_arlArrayList = p_arlLocalkeys;
         }

@@ -14,7 +14,7 @@ namespace PrinoVex.Recovery.Edb
         /// output. Returns false when any fragment is rejected or fails to read, leaving whatever
         /// was gathered so far.
         /// </summary>
-        internal static bool ExtractEml(ref F6659 p_objstring, out byte[] f_btEmlData)
+        internal static bool ExtractEml(ref F6659 p_objPointer, out byte[] f_btEmlData)
         {
             bool blRet = false;
             f_btEmlData = null;
@@ -22,21 +22,21 @@ namespace PrinoVex.Recovery.Edb
             try
             {
                 objStreamReader = new BinaryReader(new FileStream(strStmPath, FileMode.Open, FileAccess.Read, FileShare.Read));
-                for (int intCount = 0; intCount < p_objstring.strtFragment.Length; intCount++)
+                for (int intCount = 0; intCount < p_objPointer.strtFragment.Length; intCount++)
                 {
 
                     // Any fragment over 50 MB (52428800 bytes) stops the whole item. Along with
                     // the int casts in GetFragmentData, this keeps each read within Int32 range.
-                    if (p_objstring.strtFragment[intCount].ui64FragmentSize > 52428800ul)
+                    if (p_objPointer.strtFragment[intCount].ui64FragmentSize > 52428800ul)
                     {
-                        EdbEngine.m_objLogFile.Error("Fragment size tool large " + (p_objstring.strtFragment[intCount].ui64FragmentSize).ToString());
+                        EdbEngine.m_objLogFile.Error("Fragment size tool large " + (p_objPointer.strtFragment[intCount].ui64FragmentSize).ToString());
                         blRet = false;
                         break;
                     }
 
                     if (intCount == 0)
                     {
-                        blRet = GetFragmentData(p_objstring.strtFragment[intCount].ui64FragmentOffset, p_objstring.strtFragment[intCount].ui64FragmentSize, ref f_btEmlData);
+                        blRet = GetFragmentData(p_objPointer.strtFragment[intCount].ui64FragmentOffset, p_objPointer.strtFragment[intCount].ui64FragmentSize, ref f_btEmlData);
                     }
                     else
                     {
@@ -45,13 +45,13 @@ namespace PrinoVex.Recovery.Edb
                         // second read is 150 bytes. A smaller total than before makes the
                         // subtraction wrap, and the cast to long turns that into a negative
                         // number.
-                        if ((long)(p_objstring.strtFragment[intCount].ui64FragmentSize - p_objstring.strtFragment[intCount - 1].ui64FragmentSize) < 0)
+                        if ((long)(p_objPointer.strtFragment[intCount].ui64FragmentSize - p_objPointer.strtFragment[intCount - 1].ui64FragmentSize) < 0)
                         {
                             blRet = false;
                         }
                         else
                         {
-                            blRet = GetFragmentData(p_objstring.strtFragment[intCount].ui64FragmentOffset, p_objstring.strtFragment[intCount].ui64FragmentSize - p_objstring.strtFragment[intCount - 1].ui64FragmentSize, ref f_btEmlData);
+                            blRet = GetFragmentData(p_objPointer.strtFragment[intCount].ui64FragmentOffset, p_objPointer.strtFragment[intCount].ui64FragmentSize - p_objPointer.strtFragment[intCount - 1].ui64FragmentSize, ref f_btEmlData);
                         }
                     }
 
@@ -73,7 +73,7 @@ namespace PrinoVex.Recovery.Edb
             }
             return blRet;
         }
-        internal static bool ExtractAttachment(ref F3701 p_objstring, out byte[] f_btAttachmentData)
+        internal static bool ExtractAttachment(ref F3701 p_objPointer, out byte[] f_btAttachmentData)
         {
             bool blRet = false;
             BinaryReader objStreamReader = null;
@@ -81,18 +81,18 @@ namespace PrinoVex.Recovery.Edb
             try
             {
                 objStreamReader = new BinaryReader(new FileStream(strStmPath, FileMode.Open, FileAccess.Read, FileShare.Read));
-                for (int intCount = 0; intCount < p_objstring.strtFragment.Length; intCount++)
+                for (int intCount = 0; intCount < p_objPointer.strtFragment.Length; intCount++)
                 {
-                    if (p_objstring.strtFragment[intCount].ui64FragmentSize > 52428800ul)
+                    if (p_objPointer.strtFragment[intCount].ui64FragmentSize > 52428800ul)
                     {
-                        EdbEngine.m_objLogFile.Error("Fragment size tool large " + (p_objstring.strtFragment[intCount].ui64FragmentSize).ToString());
+                        EdbEngine.m_objLogFile.Error("Fragment size tool large " + (p_objPointer.strtFragment[intCount].ui64FragmentSize).ToString());
                         blRet = false;
                         break;
                     }
 
                     // Attachment fragment sizes are each used as they stand, not as running
                     // totals.
-                    blRet = GetFragmentData(p_objstring.strtFragment[intCount].ui64FragmentOffset, p_objstring.strtFragment[intCount].ui64FragmentSize, ref f_btAttachmentData);
+                    blRet = GetFragmentData(p_objPointer.strtFragment[intCount].ui64FragmentOffset, p_objPointer.strtFragment[intCount].ui64FragmentSize, ref f_btAttachmentData);
                     if (!blRet)
                     {
                         break;
