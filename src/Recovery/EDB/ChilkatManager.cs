@@ -128,16 +128,16 @@ namespace PrinoVex.Recovery.Edb
                 {
                     for (int row = 0; row < p_objMessage.To.Length; row++)
                     {
-                        EdbRecipient ToTemp = p_objMessage.To[row];
+                        EdbRecipient objRecipient = p_objMessage.To[row];
                         bool boolTemp = false;
                         // A recipient with no address uses the display name as the address too.
-                        if (ToTemp.strEmail == null || ToTemp.strEmail == "")
+                        if (objRecipient.strEmail == null || objRecipient.strEmail == "")
                         {
-                            boolTemp = eml.AddTo(ToTemp.strName, ToTemp.strName);
+                            boolTemp = eml.AddTo(objRecipient.strName, objRecipient.strName);
                         }
                         else
                         {
-                            boolTemp = eml.AddTo(@ToTemp.strName, ToTemp.strEmail);
+                            boolTemp = eml.AddTo(objRecipient.strName, objRecipient.strEmail);
                         }
                     }
                 }
@@ -146,15 +146,15 @@ namespace PrinoVex.Recovery.Edb
                 {
                     for (int row = 0; row < p_objMessage.CC.Length; row++)
                     {
-                        EdbRecipient ToTemp = p_objMessage.CC[row];
+                        EdbRecipient objRecipient = p_objMessage.CC[row];
                         bool boolTemp = false;
-                        if (ToTemp.strEmail == null || ToTemp.strEmail == "")
+                        if (objRecipient.strEmail == null || objRecipient.strEmail == "")
                         {
-                            boolTemp = eml.AddCC(ToTemp.strName, ToTemp.strName);
+                            boolTemp = eml.AddCC(objRecipient.strName, objRecipient.strName);
                         }
                         else
                         {
-                            boolTemp = eml.AddCC(@ToTemp.strName, ToTemp.strEmail);
+                            boolTemp = eml.AddCC(objRecipient.strName, objRecipient.strEmail);
                         }
                     }
                 }
@@ -163,15 +163,15 @@ namespace PrinoVex.Recovery.Edb
                 {
                     for (int row = 0; row < p_objMessage.BCC.Length; row++)
                     {
-                        EdbRecipient ToTemp = p_objMessage.BCC[row];
+                        EdbRecipient objRecipient = p_objMessage.BCC[row];
                         bool boolTemp = false;
-                        if (ToTemp.strEmail == null || ToTemp.strEmail == "")
+                        if (objRecipient.strEmail == null || objRecipient.strEmail == "")
                         {
-                            boolTemp = eml.AddBcc(ToTemp.strName, ToTemp.strName);
+                            boolTemp = eml.AddBcc(objRecipient.strName, objRecipient.strName);
                         }
                         else
                         {
-                            boolTemp = eml.AddBcc(@ToTemp.strName, ToTemp.strEmail);
+                            boolTemp = eml.AddBcc(objRecipient.strName, objRecipient.strEmail);
                         }
                     }
                 }

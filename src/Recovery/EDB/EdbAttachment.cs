@@ -525,21 +525,21 @@ namespace PrinoVex.Recovery.Edb
         /// each. For example, 48 characters give 2 ids. A length of 0, or one that is not a
         /// multiple of 24, returns false with a null array.
         /// </summary>
-        internal static bool GetAttachmentIds(string p_strN67b3, out string[] p_strAttachmentIds)
+        internal static bool GetAttachmentIds(string p_strIdList, out string[] p_strAttachmentIds)
         {
             p_strAttachmentIds = null;
             int intArrLentgh = 0;
             bool blnRetVal = false;
             try
             {
-                if ((p_strN67b3.Length % 24 == 0) && (p_strN67b3.Length != 0))
+                if ((p_strIdList.Length % 24 == 0) && (p_strIdList.Length != 0))
                 {
                     int intStartIndex = 0;
-                    p_strAttachmentIds = new string[p_strN67b3.Length / 24];
-                    intArrLentgh = p_strN67b3.Length / 24;
+                    p_strAttachmentIds = new string[p_strIdList.Length / 24];
+                    intArrLentgh = p_strIdList.Length / 24;
                     for (int inti = 0; inti < intArrLentgh; inti++)
                     {
-                        p_strAttachmentIds[inti] = p_strN67b3.Substring(intStartIndex, 24);
+                        p_strAttachmentIds[inti] = p_strIdList.Substring(intStartIndex, 24);
                         p_strAttachmentIds[inti] = p_strAttachmentIds[inti].Substring(0, 16);
                         intStartIndex = intStartIndex + 24;
                     }

@@ -863,23 +863,23 @@ namespace PrinoVex.Recovery.Edb
                     {
                         if (p_dictColVal.ContainsKey("N67b3"))
                         {
-                            ArrayList f_objHtmlVal = null;
-                            f_objHtmlVal = p_dictColVal["N67b3"];
-                            if (f_objHtmlVal[0] != null)
+                            ArrayList f_objAttachVal = null;
+                            f_objAttachVal = p_dictColVal["N67b3"];
+                            if (f_objAttachVal[0] != null)
                             {
                                 EdbEngine.m_objLogFile.Error("N67b3 attachments");
-                                f_strHexBinary = f_objHtmlVal[0].ToString();
-                                string[] temp = null;
-                                if (EdbAttachment.GetAttachmentIds(f_strHexBinary, out temp))
+                                f_strHexBinary = f_objAttachVal[0].ToString();
+                                string[] strAttachmentIds = null;
+                                if (EdbAttachment.GetAttachmentIds(f_strHexBinary, out strAttachmentIds))
                                 {
-                                    if (temp != null)
+                                    if (strAttachmentIds != null)
                                     {
                                         // The array is sized from the id list before any lookup.
                                         // An attachment that cannot be fetched stays as a null
                                         // slot, so consumers must expect null entries.
-                                        objAttachment = new EdbAttachment[temp.Length];
-                                        EdbEngine.m_objLogFile.Error("Attachment cnt "+temp.Length.ToString());
-                                        for (int count = 0; count < temp.Length; count++)
+                                        objAttachment = new EdbAttachment[strAttachmentIds.Length];
+                                        EdbEngine.m_objLogFile.Error("Attachment cnt "+strAttachmentIds.Length.ToString());
+                                        for (int count = 0; count < strAttachmentIds.Length; count++)
                                         {
                                             EdbAttachment attachment = null;
                                             // Rows from the "Msg" table look their attachments up
@@ -887,13 +887,13 @@ namespace PrinoVex.Recovery.Edb
                                             // its own name through.
                                             if (p_strTableName == "Msg")
                                             {
-                                                EdbAttachment.GetAttachment(temp[count], IsPartial, "1-23",
+                                                EdbAttachment.GetAttachment(strAttachmentIds[count], IsPartial, "1-23",
                                                     out attachment);
                                             }
                                             else
                                             {
                                                 EdbEngine.m_objLogFile.Error("get attachments " + p_strTableName);
-                                                EdbAttachment.GetAttachment(temp[count], IsPartial, p_strTableName, out attachment);
+                                                EdbAttachment.GetAttachment(strAttachmentIds[count], IsPartial, p_strTableName, out attachment);
                                             }
                                             EdbEngine.m_objLogFile.Error("Attachment Iteration");
                                             if (attachment == null)
@@ -986,7 +986,7 @@ namespace PrinoVex.Recovery.Edb
                                 {
                                     codePage = int.Parse(objDataArr[0].ToString());
                                 }
-                                if (N67b6.GetFromValueWithCodePage(input, out objValue, codePage))
+                                if (EdbSenderReader.GetFromValueWithCodePage(input, out objValue, codePage))
                                 {
                                     if (From == null)
                                     {
@@ -1047,8 +1047,7 @@ namespace PrinoVex.Recovery.Edb
                     p_strEmlPath = f_strEmlPath;
                 }
             }
-            string ret_value = p_strEmlPath;
-            return ret_value;
+            return p_strEmlPath;
         }
 
         /// <summary>
@@ -1313,8 +1312,7 @@ namespace PrinoVex.Recovery.Edb
                 EdbEngine.m_objLogFile.Error(e.Message);
                 EdbEngine.m_objLogFile.Error(e.StackTrace);
             }
-            bool ret_value = f_boolReturn;
-            return ret_value;
+            return f_boolReturn;
         }
 
         /// <summary>
@@ -1384,8 +1382,7 @@ namespace PrinoVex.Recovery.Edb
                 EdbEngine.m_objLogFile.Error(exp.Message + " MessageIndex : " + p_strMessageIndex);
                 EdbEngine.m_objLogFile.Error(exp.StackTrace);
             }
-            bool ret_value = f_boolReturn;
-            return ret_value;
+            return f_boolReturn;
         }
 
         /// <summary>

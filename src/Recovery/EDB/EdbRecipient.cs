@@ -57,13 +57,13 @@ namespace PrinoVex.Recovery.Edb
                     EdbRecipientReader.ExtractRecipients(ref l_bytBin, out l_objTo, out l_objCC, out l_objBCC);
 
                     if ((l_objTo != null) && (l_objTo.Count != 0))
-                        p_objTo = (PrinoVex.Recovery.Edb.EdbRecipient[])l_objTo.ToArray(typeof(PrinoVex.Recovery.Edb.EdbRecipient));
+                        p_objTo = (EdbRecipient[])l_objTo.ToArray(typeof(EdbRecipient));
 
                     if ((l_objCC != null) && (l_objCC.Count != 0))
-                        p_objCC = (PrinoVex.Recovery.Edb.EdbRecipient[])l_objCC.ToArray(typeof(PrinoVex.Recovery.Edb.EdbRecipient));
+                        p_objCC = (EdbRecipient[])l_objCC.ToArray(typeof(EdbRecipient));
 
                     if ((l_objBCC != null) && (l_objBCC.Count != 0))
-                        p_objBCC = (PrinoVex.Recovery.Edb.EdbRecipient[])l_objBCC.ToArray(typeof(PrinoVex.Recovery.Edb.EdbRecipient));
+                        p_objBCC = (EdbRecipient[])l_objBCC.ToArray(typeof(EdbRecipient));
                 }
             }
             catch (Exception ex)

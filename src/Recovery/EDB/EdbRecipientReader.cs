@@ -5,7 +5,6 @@ namespace PrinoVex.Recovery.Edb
 {
     internal class EdbRecipientReader
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool ExtractRecipients(ref byte[] p_btData, out System.Collections.ArrayList p_alstTo, out System.Collections.ArrayList p_alstCC, out System.Collections.ArrayList p_alstBCC)
         {
             bool bResult = false;
@@ -148,7 +147,6 @@ namespace PrinoVex.Recovery.Edb
             return bResult;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static bool IsASCII(string value)
         {
             // True only when every character encodes as a single UTF-8 byte, i.e. all code points
@@ -156,7 +154,6 @@ namespace PrinoVex.Recovery.Edb
             return Encoding.UTF8.GetByteCount(value) == value.Length;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static bool TraverseRecord(ref byte[] p_btRec, ref byte p_intFlag, out string p_strName, out string p_strEmail)
         {
             bool bResult = false;

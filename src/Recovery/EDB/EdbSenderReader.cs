@@ -6,9 +6,9 @@ using log4net;
 namespace PrinoVex.Recovery.Edb
 {
     /// <summary>
-    /// Extract results of 67b6 Mapi attribute like To or CC, also parses to extract email and name from them
+    /// Reads the sender (From) held in the N67b6 column: its name and e-mail address.
     /// </summary>
-    class N67b6
+    class EdbSenderReader
     {
         /// <summary>
         /// Exctracts From value with 67b6 tag
