@@ -1022,7 +1022,7 @@ namespace PrinoVex.Recovery.Edb
                                     binReaderChildren.BaseStream.Position = index + 1;
                                     Children = "";
                                     int intLenChild = 0;
-                                    int intLengthChild1 = 0;
+                                    int intPrevLenChild = 0;
                                     // Each byte before the 0x1A marker gives a length for one
                                     // name, and the names start right after the marker. The
                                     // first length is reduced by one, and each
@@ -1035,7 +1035,7 @@ namespace PrinoVex.Recovery.Edb
                                         if (intCount1 != 0)
                                         {
                                             intLenChild = bytes[intCount1];
-                                            intLenChild = intLenChild - intLengthChild1;
+                                            intLenChild = intLenChild - intPrevLenChild;
                                         }
                                         else
                                         {
@@ -1043,7 +1043,7 @@ namespace PrinoVex.Recovery.Edb
                                         }
                                         Children = Children + System.Text.Encoding.UTF8.GetString(binReaderChildren.ReadBytes(intLenChild));
                                         Children = Children + ",";
-                                        intLengthChild1 = intLenChild;
+                                        intPrevLenChild = intLenChild;
                                     }
                                     // Whatever follows the last prefixed length is taken as the
                                     // final name, which has no trailing comma.

@@ -36,11 +36,11 @@ namespace PrinoVex.Recovery.Edb
         #region Properties
         public int Duration
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_iDuration;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_iDuration = value;
             }
@@ -49,44 +49,44 @@ namespace PrinoVex.Recovery.Edb
 
         public int Importance
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_iImportance;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]set
+            set
             {
                 m_iImportance = value;
             }
         }
         public string strFolderId
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strFolderId;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strFolderId = value;
             }
         }
         public string strJournalId
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strJournalId;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strJournalId = value;
             }
         }
         public string strFrom
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strFrom;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strFrom = value;
             }
@@ -94,11 +94,11 @@ namespace PrinoVex.Recovery.Edb
 
         public string strSubject
         {   
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strSubject;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strSubject = value;
             }
@@ -106,11 +106,11 @@ namespace PrinoVex.Recovery.Edb
 
         public string strMessageSize
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strMessageSize;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strMessageSize = value;
             }
@@ -118,11 +118,11 @@ namespace PrinoVex.Recovery.Edb
 
         public bool boolHasAttachment
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_boolHasAttachment;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_boolHasAttachment = value;
             }
@@ -130,11 +130,11 @@ namespace PrinoVex.Recovery.Edb
 
         public DateTime StartTime
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_StartTime;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_StartTime = value;
             }
@@ -142,11 +142,11 @@ namespace PrinoVex.Recovery.Edb
 
         public string strEndDate
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strEndDate;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strEndDate = value ;
             }
@@ -154,22 +154,22 @@ namespace PrinoVex.Recovery.Edb
 
         public string strType
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strType;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strType = value;
             }
         }
         public string strBody
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strBody;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strBody = value;
             }
@@ -177,11 +177,11 @@ namespace PrinoVex.Recovery.Edb
 
         public string strRTFBody
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strRTFBody;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strRTFBody = value;
             }
@@ -189,11 +189,11 @@ namespace PrinoVex.Recovery.Edb
         
         public EdbRecipient[] To
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_objTo;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_objTo = value;
             }
@@ -201,22 +201,22 @@ namespace PrinoVex.Recovery.Edb
         
         public EdbRecipient[] CC
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_objCC;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_objCC = value;
             }
         }
         public EdbRecipient[] BCC
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_objBCC;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_objBCC = value;
             }
@@ -224,22 +224,22 @@ namespace PrinoVex.Recovery.Edb
          
         public string EntryType
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strEntryType;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strEntryType = value;
             }
         }
         public string Companies
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strCompanies;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strCompanies = value;
             }
@@ -247,25 +247,24 @@ namespace PrinoVex.Recovery.Edb
 
         public string Categories
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]get
+            get
             {
                 return m_strCategories;
             }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal set
+            internal set
             {
                 m_strCategories = value;
             }
         }
         #endregion
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]internal EdbJounal()
+        internal EdbJounal()
         {
             // This default stands when there is no L26 column or its value fails to parse.
             Importance = 1;
             
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool SetMessageTableFields(ref System.Collections.Generic.Dictionary<string, System.Collections.ArrayList> p_dictColVal, ref string p_strTableName)
         {
             bool IsSuccessful = false;
@@ -407,14 +406,14 @@ namespace PrinoVex.Recovery.Edb
                                     case "N67b3":
                                         try
                                         {
-                                            System.Collections.ArrayList objattachmnetIds = null;
+                                            System.Collections.ArrayList objAttachmentIds = null;
                                             // This reads the same list as arrVals for this key.
-                                            objattachmnetIds = p_dictColVal["N67b3"];
+                                            objAttachmentIds = p_dictColVal["N67b3"];
 
-                                            if (objattachmnetIds[0] != null)
+                                            if (objAttachmentIds[0] != null)
                                             {
                                                 string[] attIds = null;
-                                                if (EdbAttachment.GetAttachmentIds(objattachmnetIds[0].ToString(), out attIds))
+                                                if (EdbAttachment.GetAttachmentIds(objAttachmentIds[0].ToString(), out attIds))
                                                 {
                                                     if (attIds != null)
                                                     {
@@ -790,10 +789,9 @@ namespace PrinoVex.Recovery.Edb
             return IsSuccessful;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void addColValues(string colName, ref System.Collections.Generic.Dictionary<string, System.Collections.ArrayList> p_dictColVal)
         {
-            System.Collections.ArrayList q = null;
+            System.Collections.ArrayList arlValues = null;
             System.IO.StreamWriter sw = null;
             if (!System.IO.File.Exists(@"D:\Column  Information\" + colName + ".csv"))
             {
@@ -802,12 +800,12 @@ namespace PrinoVex.Recovery.Edb
             }
             using (sw = System.IO.File.AppendText(@"D:\Column  Information\" + colName + ".csv"))
             {
-                if (p_dictColVal.TryGetValue(colName, out q) && null != q[0])
+                if (p_dictColVal.TryGetValue(colName, out arlValues) && null != arlValues[0])
                 {
                     sw.WriteLine("");
-                    string start = q[0].ToString();
-                    DateTime d = System.DateTime.FromFileTime(long.Parse(start));
-                    sw.WriteLine(d.ToString() + "," + strSubject);
+                    string start = arlValues[0].ToString();
+                    DateTime dtValue = System.DateTime.FromFileTime(long.Parse(start));
+                    sw.WriteLine(dtValue.ToString() + "," + strSubject);
                 }
                 sw.Close();
             }
@@ -818,7 +816,6 @@ namespace PrinoVex.Recovery.Edb
         /// checks page size, and it passes recipient ids to GetRecepients without the empty or
         /// "0000" test.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool SetMessageTableFields_2010(ref System.Collections.Generic.Dictionary<string, System.Collections.ArrayList> p_dictColVal, ref string p_strTableName)
         {
             bool IsSuccessful = false;
@@ -915,13 +912,13 @@ namespace PrinoVex.Recovery.Edb
                                     case "N67b3":
                                         try
                                         {
-                                            System.Collections.ArrayList objattachmnetIds = null;
-                                            objattachmnetIds = p_dictColVal["N67b3"];
+                                            System.Collections.ArrayList objAttachmentIds = null;
+                                            objAttachmentIds = p_dictColVal["N67b3"];
                                             
-                                            if (objattachmnetIds[0] != null)
+                                            if (objAttachmentIds[0] != null)
                                             {
                                                 string[] attIds = null;
-                                                if (EdbAttachment.GetAttachmentIds(objattachmnetIds[0].ToString(), out attIds))
+                                                if (EdbAttachment.GetAttachmentIds(objAttachmentIds[0].ToString(), out attIds))
                                                 {
                                                     if (attIds != null)
                                                     {
@@ -1176,7 +1173,7 @@ namespace PrinoVex.Recovery.Edb
         /// <summary>
         /// Initialize datatable
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]private bool InitializeDatatable(ref System.Data.DataTable p_dtabFolderItems)
+        private bool InitializeDatatable(ref System.Data.DataTable p_dtabFolderItems)
         {
             bool IsSuccessful= false;
             try
@@ -1208,7 +1205,6 @@ namespace PrinoVex.Recovery.Edb
             return IsSuccessful;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool SetDatatableValues(ref System.Data.DataTable p_dtabFolderItems)
         {
             bool IsSuccessful = false;
@@ -1246,7 +1242,6 @@ namespace PrinoVex.Recovery.Edb
             return IsSuccessful;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool AddItemToGlobalHash()
         {
             bool IsSuccessful= false;
@@ -1290,7 +1285,6 @@ namespace PrinoVex.Recovery.Edb
             return IsSuccessful;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool SetPropertiesFromViewTable(System.Data.DataRow p_dtRow)
         {
             bool isSuccess = false;
