@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using Oyster.Math;
 using log4net;
 using log4net.Appender;
@@ -24,8 +23,7 @@ namespace PrinoVex.Recovery.Edb
         public delegate void RecoveryStatusUpdate(string p_strMessage, int p_intPercentage);
         public virtual event RecoveryStatusUpdate RecoveryStatusUpdateEvent;
         /// <summary>
-        /// Page header sizes by version. They match the literal header sizes set in the factory
-        /// methods.
+        /// Page header sizes by version, set by the factory methods.
         /// </summary>
         private enum PageHeadSize
         {
@@ -92,23 +90,23 @@ namespace PrinoVex.Recovery.Edb
                 {
                     switch (EdbFileHeader.m_intPageSize)
                     {
-                        case (int)4096:
+                        case 4096:
                             objRetVal = new Edb2003(strEdbPath, strStmPath);
-                            EdbFileHeader.m_intHeaderSize = (int)40;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2003;
                             // Body size is the page size minus the header size, for example 4096 -
                             // 40 = 4056, or 32768 - 80 = 32688 for the 2010 format.
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2003");
                             break;
-                        case (int)8192:
+                        case 8192:
                             objRetVal = new Edb2007(strEdbPath, strStmPath);
-                            EdbFileHeader.m_intHeaderSize = (int)40;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2007;
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2007");
                             break;
-                        case (int)32768:
+                        case 32768:
                             objRetVal = new Edb2010(strEdbPath, strStmPath);
-                            EdbFileHeader.m_intHeaderSize = (int)80;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2010;
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2010");
                             break;
@@ -140,21 +138,21 @@ namespace PrinoVex.Recovery.Edb
                 {
                     switch (EdbFileHeader.m_intPageSize)
                     {
-                        case (int)4096:
+                        case 4096:
                             objRetVal = new Edb2003(strEdbPath, strStmPath, p_intScanThreadCount);
-                            EdbFileHeader.m_intHeaderSize = (int)40;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2003;
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2003");
                             break;
-                        case (int)8192:
+                        case 8192:
                             objRetVal = new Edb2007(strEdbPath, strStmPath, p_intScanThreadCount);
-                            EdbFileHeader.m_intHeaderSize = (int)40;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2007;
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2007");
                             break;
-                        case (int)32768:
+                        case 32768:
                             objRetVal = new Edb2010(strEdbPath, strStmPath, p_intScanThreadCount);
-                            EdbFileHeader.m_intHeaderSize = (int)80;
+                            EdbFileHeader.m_intHeaderSize = (int)PageHeadSize.Exchange2010;
                             EdbFileHeader.m_intPgBodySize = EdbFileHeader.m_intPageSize - EdbFileHeader.m_intHeaderSize;
                             m_objLogFile.Debug("Exchange version : 2010");
                             break;
@@ -226,7 +224,6 @@ namespace PrinoVex.Recovery.Edb
         /// <param name="p_ixFinalKey"></param>
         /// <param name="p_hshTableIDs"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AddToCollection(int p_intPageNumber, int p_intFDPNo, IntX p_ixFinalKey, ref Hashtable p_hshTableIDs)
         {
             bool l_bolRetVal = false;
@@ -302,7 +299,6 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         /// <param name="p_hshPages"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool SortAllKeysArrayLists(Hashtable p_hshPages)
         {
             // An empty or null set of pages counts as success.
@@ -338,7 +334,6 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         /// <param name="p_strTableName"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ReadTableLeafPages(string p_strTableName)
         {
             // The lock object is new on every call, so this lock does not serialize concurrent

@@ -385,22 +385,23 @@ namespace PrinoVex.Recovery.Edb
     /// <summary>
     /// One fragment of a value held in the STM file: its size and its offset in that file.
     /// </summary>
-    internal struct F6659Fragment
+    internal struct StmFragment
     {
         internal ulong ui64FragmentSize;
         internal ulong ui64FragmentOffset;
     }
 
     /// <summary>
-    /// Fragment list parsed from a hex-encoded column value. The layout is a 24-byte header
-    /// followed by 24-byte entries: size, offset, then 8 bytes that are skipped.
+    /// The fragments of a message (its F6659 column), parsed from the hex-encoded column value.
+    /// The layout is a 24-byte header followed by 24-byte entries: size, offset, then 8 bytes
+    /// that are skipped.
     /// </summary>
-    class F6659 //Fragmented pointer layout of EDB Binary Large Object
+    class StmMessagePointer //Fragmented pointer layout of EDB Binary Large Object
     {
         internal ulong m_ui64TotalSize;         //Total size of fragmented data
         internal ulong m_ui64FragmentCnt;       //Total no of fragments
         internal ulong m_ui64Unknown;           //Unknown 8 bytes
-        internal F6659Fragment[] strtFragment;
+        internal StmFragment[] strtFragment;
 
         /// <summary>
         /// Sets ULARGE_INTEGER and Fragments
@@ -433,7 +434,7 @@ namespace PrinoVex.Recovery.Edb
                 {
                     throw new InvalidDataException("Fragment count exceeds fragment data");
                 }
-                strtFragment = new F6659Fragment[m_ui64FragmentCnt];
+                strtFragment = new StmFragment[m_ui64FragmentCnt];
                 // The 8-byte skip after each entry keeps the reader aligned on 24-byte records.
                 for (int i = 0; i < (int)m_ui64FragmentCnt; i++)
                 {
@@ -491,14 +492,15 @@ namespace PrinoVex.Recovery.Edb
 
     }
     /// <summary>
-    /// Same layout and bounds check as F6659, and it fills the same F6659Fragment entry type.
+    /// The fragments of an attachment (its F3701 column). Same layout and bounds check as
+    /// StmMessagePointer, and it fills the same StmFragment entry type.
     /// </summary>
-    class F3701 //Fragmented pointer layout
+    class StmAttachmentPointer //Fragmented pointer layout
     {
         internal ulong m_ui64TotalSize;         //Total size of fragmented data
         internal ulong m_ui64FragmentCnt;       //Total no of fragments
         internal ulong m_ui64Unknown;           //Unknown 8 bytes
-        internal F6659Fragment[] strtFragment;
+        internal StmFragment[] strtFragment;
 
         /// <summary>
         /// Sets ULARGE_INTEGER and Fragments
@@ -520,15 +522,15 @@ namespace PrinoVex.Recovery.Edb
                 m_ui64TotalSize = objPgdata.ReadUInt64();
                 m_ui64FragmentCnt = objPgdata.ReadUInt64();
                 m_ui64Unknown = objPgdata.ReadUInt64();
-                // Same bound as in F6659: (remaining bytes + 8) / 24, because the final entry's
-                // trailing 8 bytes may be absent.
+                // Same bound as in StmMessagePointer: (remaining bytes + 8) / 24, because the final
+                // entry's trailing 8 bytes may be absent.
                 ulong ui64MaxFragments = (ulong)(objPgdata.BaseStream.Length -
                     objPgdata.BaseStream.Position + 8) / 24;
                 if (m_ui64FragmentCnt > ui64MaxFragments)
                 {
                     throw new InvalidDataException("Fragment count exceeds fragment data");
                 }
-                strtFragment = new F6659Fragment[m_ui64FragmentCnt];
+                strtFragment = new StmFragment[m_ui64FragmentCnt];
                 for (int i = 0; i < (int)m_ui64FragmentCnt; i++)
                 {
                     strtFragment[i].ui64FragmentSize = objPgdata.ReadUInt64();

@@ -57,7 +57,7 @@ namespace PrinoVex.Recovery.Edb
         internal bool SetFields(ref Dictionary<string, ArrayList> p_dictColVal)
         {
             bool blnRetVal = false;
-            F3701 objF3701 = null;
+            StmAttachmentPointer objAttachPointer = null;
             string p_strDateModified = "";
             try
             {
@@ -117,7 +117,7 @@ namespace PrinoVex.Recovery.Edb
                                     }
                                     break;
                                 case "F3701":
-                                    objF3701 = new F3701();
+                                    objAttachPointer = new StmAttachmentPointer();
                                     // Bytes are pulled from the stream only for non-partial
                                     // records. Partial records fall back to the hex column below,
                                     // if it is present.
@@ -127,9 +127,9 @@ namespace PrinoVex.Recovery.Edb
                                         if (alStrVal != null && alStrVal[0] != null)
                                         {
                                             string p_ObjID = alStrVal[0].ToString();
-                                            objF3701.Init(p_ObjID);
+                                            objAttachPointer.Init(p_ObjID);
                                             byte[] btAttachment = null;
-                                            Stm.ExtractAttachment(ref objF3701, out btAttachment);
+                                            Stm.ExtractAttachment(ref objAttachPointer, out btAttachment);
                                             m_btAttachmentData = btAttachment;
                                         }
                                     }
@@ -289,7 +289,7 @@ namespace PrinoVex.Recovery.Edb
         internal bool SetFields_2010(ref Dictionary<string, ArrayList> p_dictColVal, EdbTable p_objTable)
         {
             bool blnRetVal = false;
-            F3701 objF3701 = null;
+            StmAttachmentPointer objAttachPointer = null;
             EdbEngine.m_objLogFile.Error("In Set attachment fields");
             string p_strDateModified = "";
             try

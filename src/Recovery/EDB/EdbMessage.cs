@@ -601,7 +601,7 @@ namespace PrinoVex.Recovery.Edb
                 }
                 if (f_strMessageIndexID != "")
                 {
-                    F6659 f_objStm = new F6659();
+                    StmMessagePointer f_objStm = new StmMessagePointer();
                     f_objStm.Init(f_strMessageIndexID);
                     byte[] f_objValMime = null;
                     p_dictColVal.TryGetValue("T836e", out f_objValue);

@@ -14,7 +14,7 @@ namespace PrinoVex.Recovery.Edb
         /// output. Returns false when any fragment is rejected or fails to read, leaving whatever
         /// was gathered so far.
         /// </summary>
-        internal static bool ExtractEml(ref F6659 p_objPointer, out byte[] f_btEmlData)
+        internal static bool ExtractEml(ref StmMessagePointer p_objPointer, out byte[] f_btEmlData)
         {
             bool blRet = false;
             f_btEmlData = null;
@@ -73,7 +73,7 @@ namespace PrinoVex.Recovery.Edb
             }
             return blRet;
         }
-        internal static bool ExtractAttachment(ref F3701 p_objPointer, out byte[] f_btAttachmentData)
+        internal static bool ExtractAttachment(ref StmAttachmentPointer p_objPointer, out byte[] f_btAttachmentData)
         {
             bool blRet = false;
             BinaryReader objStreamReader = null;

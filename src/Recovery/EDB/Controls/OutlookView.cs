@@ -407,27 +407,26 @@ namespace PrinoVex.Recovery.EDB.Controls
         /// p_intThreadCount is only written to the report; the engine reads its own thread count
         /// from settings.
         /// </summary>
-        public OutlookView(System.String edbFilePath, System.String stmFilePath, bool Par, int p_intThreadCount, bool p_IsAdvanceScane)
+        public OutlookView(System.String edbFilePath, System.String stmFilePath, bool p_IsPublicStore, int p_intThreadCount, bool p_IsAdvanceScan)
         {
             this.InitializeComponent();
             m_hshMailboxFolders = new Hashtable();
-            ThreadData t = new ThreadData();
+            ScanThreadData t = new ScanThreadData();
             t.EdbPath = edbFilePath;
             t.StmPath = stmFilePath;
             t.ScanThreadCount = p_intThreadCount;
-            t.IsAdvanceScan = p_IsAdvanceScane;
+            t.IsAdvanceScan = p_IsAdvanceScan;
             this.initDataTable();
             folderTree.ImageList = imageList_Tree;
             // loadEDBFile and populateTree read IsPublicStore on the worker, so it is set before
             // the scan starts.
-            this.IsPublicStore = Par;
+            this.IsPublicStore = p_IsPublicStore;
             this.scanEdbThread.RunWorkerAsync(t);
         }
 
         public OutlookView()
         {
             this.InitializeComponent();
-            this.folderTree = this.folderTree;
             m_hshMailboxFolders = new Hashtable();
         }
         #endregion
@@ -441,7 +440,7 @@ namespace PrinoVex.Recovery.EDB.Controls
         private bool loadEDBFile(System.String edbFilePath, System.String stmFilePath, bool p_IsAdvanceScan)
         {
             //Creates object of the EdbEngine class
-            bool adb_MatadatasInStm = false;
+            bool blStoreInitialised = false;
             // Throws if the setting is missing or not a number, and this line sits outside the try
             // block.
             int scanThreadCount = int.Parse(PrinoVex.UIFramework.Settings.GetSettingValue("ScanThreadCount"));
@@ -471,18 +470,18 @@ namespace PrinoVex.Recovery.EDB.Controls
                 // an engine the result stays false.
                 if (IsPublicStore)
                 {
-                    adb_MatadatasInStm = objEdbEngine.InitPublicStore();
+                    blStoreInitialised = objEdbEngine.InitPublicStore();
                 }
                 else
                 {
-                    adb_MatadatasInStm = objEdbEngine.InitPrivateStore();
+                    blStoreInitialised = objEdbEngine.InitPrivateStore();
                 }
             }
             catch (Exception ex)
             {
                 ex.ToString();
             }
-            return adb_MatadatasInStm;
+            return blStoreInitialised;
         }
 
         private void initDataTable()
@@ -956,10 +955,10 @@ namespace PrinoVex.Recovery.EDB.Controls
                     sw = new StreamWriter(m_strExeFilePath + "Advance_Scan_report.csv", true);
                     sw.WriteLine("File Path,Size(KB),Size(MB),Size(GB),Start time,End time,Total time,Scan Type,No of threads");
                 }
-                m_strEdbFile = ((ThreadData)e.Argument).EdbPath;
-                m_strStmFile = ((ThreadData)e.Argument).StmPath;
-                p_intScanThreadCount = ((ThreadData)e.Argument).ScanThreadCount;
-                IsAdvanceScan = ((ThreadData)e.Argument).IsAdvanceScan;
+                m_strEdbFile = ((ScanThreadData)e.Argument).EdbPath;
+                m_strStmFile = ((ScanThreadData)e.Argument).StmPath;
+                p_intScanThreadCount = ((ScanThreadData)e.Argument).ScanThreadCount;
+                IsAdvanceScan = ((ScanThreadData)e.Argument).IsAdvanceScan;
                 FileInfo fileinfo = new FileInfo(m_strEdbFile);
                 if (sw == null)
                 {
@@ -1102,8 +1101,8 @@ namespace PrinoVex.Recovery.EDB.Controls
                 {
                     userMailboxTab.ItemGrid.DataSource = m_dtabFolderItems;
 
-                    ThreadData2 objThreadData;
-                    objThreadData = new ThreadData2();
+                    GridThreadData objThreadData;
+                    objThreadData = new GridThreadData();
                     objThreadData.Grid = userMailboxTab.ItemGrid;
                     objThreadData.FolderName = m_strFolderName;
 
@@ -1244,7 +1243,7 @@ namespace PrinoVex.Recovery.EDB.Controls
         private void processGridForDisplay(Object threadData)
         {
             
-            ThreadData2 objThreadData = (ThreadData2)threadData;
+            GridThreadData objThreadData = (GridThreadData)threadData;
             DataGridView grid = objThreadData.Grid;
 
             String strFolderName = objThreadData.FolderName;

@@ -14,7 +14,7 @@ namespace PrinoVex.Recovery.EDB.Controls
     /// <summary>
     /// The scan worker's argument.
     /// </summary>
-    public class ThreadData
+    public class ScanThreadData
     {
         public string EdbPath;
         public string StmPath;
@@ -25,7 +25,7 @@ namespace PrinoVex.Recovery.EDB.Controls
     /// <summary>
     /// A folder's item grid and the folder's name.
     /// </summary>
-    public class ThreadData2
+    public class GridThreadData
     {
         public System.Windows.Forms.DataGridView Grid;
         public string FolderName;
