@@ -13,9 +13,9 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         public System.IO.FileStream m_fileStream;
         /// <summary>
-        /// ManaulRestEvent object to signal the main thread on scan completion
+        /// ManualResetEvent object to signal the main thread on scan completion
         /// </summary>
-        public ManualResetEvent m_objDonEvent;
+        public ManualResetEvent m_objDoneEvent;
         /// <summary>
         /// Start offset of the portion to be scanned
         /// </summary>
@@ -29,17 +29,17 @@ namespace PrinoVex.Recovery.Edb
         /// The range is stored as given; nothing here checks that the start lies before the end or
         /// that both fall inside the stream.
         /// </summary>
-        public AdvScanThreadParam(Int64 p_lngStartOffset, Int64 p_lngEndOffset, FileStream p_memStream, ManualResetEvent p_objDoneEvent)
+        public AdvScanThreadParam(Int64 p_lngStartOffset, Int64 p_lngEndOffset, FileStream p_objFileStream, ManualResetEvent p_objDoneEvent)
         {
             
             m_lngStartOffset = p_lngStartOffset;
             m_lngEndOffset = p_lngEndOffset;
             // The same FileStream object is kept by reference, so any thread given this parameter
             // moves the shared stream position when it seeks.
-            m_fileStream = p_memStream;
+            m_fileStream = p_objFileStream;
             // The scanning thread is expected to set this event when its range is done, so the
             // main thread can wait on it.
-            m_objDonEvent = p_objDoneEvent;
+            m_objDoneEvent = p_objDoneEvent;
         }
         /// <summary>
         /// Start offset of the EDB file portion to be scanned
@@ -67,7 +67,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         public ManualResetEvent DoneEvent
         {
-            get { return m_objDonEvent; }
+            get { return m_objDoneEvent; }
         }
     }
 }

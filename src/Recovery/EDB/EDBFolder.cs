@@ -881,8 +881,8 @@ namespace PrinoVex.Recovery.Edb
         private string GetFolderTableName()
         {
             string strResult = "";
-            string strtmp = "";
-            string strtmpTblName = "";
+            string strFirst = "";
+            string strRest = "";
             try
             {
                 // Example: for "2A00000000001F3C", the first two characters "2A" parse to 0x2A and
@@ -891,16 +891,16 @@ namespace PrinoVex.Recovery.Edb
                 // dropped, and the two parts differ in letter case.
                 if (strFolderID.Length == 16)
                 {
-                    strtmp = strFolderID.Substring(0, 2);
+                    strFirst = strFolderID.Substring(0, 2);
                     EdbEngine.m_objLogFile.Error("Name " + strFolderID);
                     UInt64 ui64Num = UInt64.Parse(strFolderID.Substring(4, strFolderID.Length - 4), System.Globalization.NumberStyles.AllowHexSpecifier);
                     EdbEngine.m_objLogFile.Error("stage 1");
-                    strtmpTblName = ui64Num.ToString("X");
-                    ui64Num = UInt64.Parse(strtmp, System.Globalization.NumberStyles.AllowHexSpecifier);
+                    strRest = ui64Num.ToString("X");
+                    ui64Num = UInt64.Parse(strFirst, System.Globalization.NumberStyles.AllowHexSpecifier);
                     EdbEngine.m_objLogFile.Error("stage 2");
-                    strtmp = ui64Num.ToString("X");
-                    strtmp = strtmp.ToLower();
-                    strResult = strtmp + "-" + strtmpTblName;
+                    strFirst = ui64Num.ToString("X");
+                    strFirst = strFirst.ToLower();
+                    strResult = strFirst + "-" + strRest;
                     EdbEngine.m_objLogFile.Error("Final "+strResult);
                 }
                 else

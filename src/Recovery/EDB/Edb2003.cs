@@ -146,9 +146,6 @@ namespace PrinoVex.Recovery.Edb
         public override bool InitPrivateStore()
         {
             bool bResult = false;
-            ArrayList arrFolderNames = new ArrayList();
-            // arrFolderNames and iFolderID are not read anywhere in this method.
-            IntX iFolderID = (IntX)0;
             EdbEngine.isPublicFolderScan = false;
             if (m_IsAdvanceScan)
             {
@@ -288,8 +285,6 @@ namespace PrinoVex.Recovery.Edb
             // This starts false, so an exception caught below and only logged makes the method
             // return false.
             bool bResult = false;
-            ArrayList arrFolderNames = new ArrayList();
-            IntX iFolderID = (IntX)0;
             EDBPublicFolder publicFolderDummy = new EDBPublicFolder();
             // Key 0 holds a placeholder folder object set up before any folder is read.
             EDBPublicFolder.hshEDBPublicFolder[0] = publicFolderDummy;

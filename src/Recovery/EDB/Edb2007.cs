@@ -110,9 +110,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         public override bool InitPrivateStore()
         {
-            bool flag = false;
-            ArrayList list = new ArrayList();
-            IntX x = (IntX)0;
+            bool bResult = false;
             EdbEngine.isPublicFolderScan = false;
             if (this.m_IsAdvanceScan)
             {
@@ -122,11 +120,11 @@ namespace PrinoVex.Recovery.Edb
                 base.RecoveryStatusUpdateEvent += new RecoveryStatusUpdate(this.EdbEngine_UpdateScanStatus);
                 if (this.m_objHelper.ProcessAdvanceScan(false))
                 {
-                    flag = true;
+                    bResult = true;
                 }
                 else
                 {
-                    flag = false;
+                    bResult = false;
                 }
             }
             else
@@ -137,12 +135,12 @@ namespace PrinoVex.Recovery.Edb
                     {
                         this.m_evtRecoveryStatusUpdate("File header read complete", 20);
                     }
-                    EdbTable table1 = new EdbTable();
-                    table1.m_strTableName = "MSysObjects";
+                    EdbTable tblCatalog = new EdbTable();
+                    tblCatalog.m_strTableName = "MSysObjects";
                     // The catalog is read first from root page 4. Reading it fills m_hshTabNameMap
                     // and m_hshEDBTable, and the Mailbox and Folders lookups below depend on both.
-                    table1.m_i32RootPgNo = 4;
-                    table1.ReadTable(true);
+                    tblCatalog.m_i32RootPgNo = 4;
+                    tblCatalog.ReadTable(true);
                     if (this.m_evtRecoveryStatusUpdate != null)
                     {
                         this.m_evtRecoveryStatusUpdate("Catalog read complete", 40);
@@ -152,11 +150,11 @@ namespace PrinoVex.Recovery.Edb
                     // skipped without error, and the scan still reports success.
                     if (EdbTable.m_hshTabNameMap.ContainsKey("Mailbox"))
                     {
-                        int num2 = (int)EdbTable.m_hshTabNameMap["Mailbox"];
-                        if (EdbTable.m_hshEDBTable.ContainsKey(num2))
+                        int i32TableId = (int)EdbTable.m_hshTabNameMap["Mailbox"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(i32TableId))
                         {
-                            EdbTable table2 = (EdbTable)EdbTable.m_hshEDBTable[num2];
-                            table2.ReadTable(true);
+                            EdbTable tbl = (EdbTable)EdbTable.m_hshEDBTable[i32TableId];
+                            tbl.ReadTable(true);
                         }
                     }
                     else
@@ -169,11 +167,11 @@ namespace PrinoVex.Recovery.Edb
                     }
                     if (EdbTable.m_hshTabNameMap.ContainsKey("Folders"))
                     {
-                        int num3 = (int)EdbTable.m_hshTabNameMap["Folders"];
-                        if (EdbTable.m_hshEDBTable.ContainsKey(num3))
+                        int i32TableId = (int)EdbTable.m_hshTabNameMap["Folders"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(i32TableId))
                         {
-                            EdbTable table3 = (EdbTable)EdbTable.m_hshEDBTable[num3];
-                            table3.ReadTable(true);
+                            EdbTable tbl = (EdbTable)EdbTable.m_hshEDBTable[i32TableId];
+                            tbl.ReadTable(true);
                         }
                     }
                     else
@@ -184,23 +182,23 @@ namespace PrinoVex.Recovery.Edb
                     {
                         this.m_evtRecoveryStatusUpdate("Folder repository read complete.", 100);
                     }
-                    flag = true;
+                    bResult = true;
                 }
-                catch (EdbException exception)
+                catch (EdbException objEdbExp)
                 {
                     // Rethrowing builds a new EdbException from the code and message only, so the
                     // caller sees the same error code but loses the original stack trace.
-                    throw new EdbException(exception.m_uintErrorCode, exception.m_strErrorMsg);
+                    throw new EdbException(objEdbExp.m_uintErrorCode, objEdbExp.m_strErrorMsg);
                 }
-                catch (Exception exception2)
+                catch (Exception ex)
                 {
                     // Any other failure is logged and swallowed, so the method returns false
                     // rather than throwing; the caller must check the return value.
-                    EdbEngine.m_objLogFile.Error(exception2.Message);
-                    EdbEngine.m_objLogFile.Error(exception2.StackTrace.ToString());
+                    EdbEngine.m_objLogFile.Error(ex.Message);
+                    EdbEngine.m_objLogFile.Error(ex.StackTrace.ToString());
                 }
             }
-            return flag;
+            return bResult;
         }
 
         /// <summary>
@@ -227,9 +225,7 @@ namespace PrinoVex.Recovery.Edb
         /// </summary>
         public override bool InitPublicStore()
         {
-            bool flag = false;
-            ArrayList list = new ArrayList();
-            IntX x = (IntX)0;
+            bool bResult = false;
             EDBPublicFolder folder = new EDBPublicFolder();
             // Slot 0 is filled with an empty folder object before any scan, so the folder table
             // always has an entry at key 0.
@@ -241,11 +237,11 @@ namespace PrinoVex.Recovery.Edb
                 base.RecoveryStatusUpdateEvent += new RecoveryStatusUpdate(this.EdbEngine_UpdateScanStatus);
                 if (this.m_objHelper.ProcessAdvanceScan(true))
                 {
-                    flag = true;
+                    bResult = true;
                 }
                 else
                 {
-                    flag = false;
+                    bResult = false;
                 }
             }
             else
@@ -259,21 +255,21 @@ namespace PrinoVex.Recovery.Edb
                     {
                         this.m_evtRecoveryStatusUpdate("File header read complete", 20);
                     }
-                    EdbTable table1 = new EdbTable();
-                    table1.m_strTableName = "MSysObjects";
-                    table1.m_i32RootPgNo = 4;
-                    table1.ReadTable(true);
+                    EdbTable tblCatalog = new EdbTable();
+                    tblCatalog.m_strTableName = "MSysObjects";
+                    tblCatalog.m_i32RootPgNo = 4;
+                    tblCatalog.ReadTable(true);
                     if (this.m_evtRecoveryStatusUpdate != null)
                     {
                         this.m_evtRecoveryStatusUpdate("Catalog read complete", 40);
                     }
                     if (EdbTable.m_hshTabNameMap.ContainsKey("Folders"))
                     {
-                        int num2 = (int)EdbTable.m_hshTabNameMap["Folders"];
-                        if (EdbTable.m_hshEDBTable.ContainsKey(num2))
+                        int i32TableId = (int)EdbTable.m_hshTabNameMap["Folders"];
+                        if (EdbTable.m_hshEDBTable.ContainsKey(i32TableId))
                         {
-                            EdbTable table2 = (EdbTable)EdbTable.m_hshEDBTable[num2];
-                            table2.ReadTable(true);
+                            EdbTable tbl = (EdbTable)EdbTable.m_hshEDBTable[i32TableId];
+                            tbl.ReadTable(true);
                         }
                     }
                     else
@@ -284,19 +280,19 @@ namespace PrinoVex.Recovery.Edb
                     {
                         this.m_evtRecoveryStatusUpdate("Folder repository read complete.", 100);
                     }
-                    flag = true;
+                    bResult = true;
                 }
-                catch (EdbException exception)
+                catch (EdbException objEdbExp)
                 {
-                    throw new EdbException(exception.m_uintErrorCode, exception.m_strErrorMsg);
+                    throw new EdbException(objEdbExp.m_uintErrorCode, objEdbExp.m_strErrorMsg);
                 }
-                catch (Exception exception2)
+                catch (Exception ex)
                 {
-                    EdbEngine.m_objLogFile.Error(exception2.Message);
-                    EdbEngine.m_objLogFile.Error(exception2.StackTrace.ToString());
+                    EdbEngine.m_objLogFile.Error(ex.Message);
+                    EdbEngine.m_objLogFile.Error(ex.StackTrace.ToString());
                 }
             }
-            return flag;
+            return bResult;
         }
 
         static Edb2007()

@@ -65,12 +65,12 @@ namespace PrinoVex.Recovery.Edb
         }
         private string m_strUserFirstName2;
 
-        private int m_strNoOfMsgs;
+        private int m_intMessageCount;
 
         public int intMessageCount
         {
-            get { return m_strNoOfMsgs; }
-            internal set { m_strNoOfMsgs = value; }
+            get { return m_intMessageCount; }
+            internal set { m_intMessageCount = value; }
         }
 
         static EdbMailbox()
@@ -86,7 +86,7 @@ namespace PrinoVex.Recovery.Edb
             m_strUserFirstName1 = "";
             m_strUserFirstName2 = "";
             m_strMailBoxId = "";
-            m_strNoOfMsgs = 0;
+            m_intMessageCount = 0;
             alistSubFolderIds = new ArrayList();
             m_hshMailBoxFolder = new Hashtable();
         }
@@ -122,7 +122,7 @@ namespace PrinoVex.Recovery.Edb
                                 m_strUserFirstName2 = alStrVal[0].ToString();
                                 break;
                             case "L3602":
-                                m_strNoOfMsgs = Convert.ToInt32(alStrVal[0]);
+                                m_intMessageCount = Convert.ToInt32(alStrVal[0]);
                                 break;
                             case "Q6764":
                                 m_strMailBoxId = alStrVal[0].ToString();
@@ -157,25 +157,25 @@ namespace PrinoVex.Recovery.Edb
         internal static string GetFormattedId(string p_strId)
         {
             string strRetVal = "";
-            string strColumn1 = "";
-            string strColumn2 = "";
-            string strCol1Formatted = "";
+            string strFirst = "";
+            string strRest = "";
+            string strSecondByte = "";
             try
             {
                 if (p_strId.Length == 16)
                 {
-                    strColumn1 = p_strId.Substring(0, 2);
-                    strCol1Formatted = p_strId.Substring(2, 2);
-                    strColumn1 = strCol1Formatted + strColumn1;
-                    ulong ulColumn1Formatted = ulong.Parse(p_strId.Substring(4, p_strId.Length - 4),
+                    strFirst = p_strId.Substring(0, 2);
+                    strSecondByte = p_strId.Substring(2, 2);
+                    strFirst = strSecondByte + strFirst;
+                    ulong ulRest = ulong.Parse(p_strId.Substring(4, p_strId.Length - 4),
                         System.Globalization.NumberStyles.AllowHexSpecifier);
                     EdbEngine.m_objLogFile.Error("stage 1");
-                    strColumn2 = ulColumn1Formatted.ToString("X");
-                    ulong ulColumn2 = ulong.Parse(strColumn1, System.Globalization.NumberStyles.AllowHexSpecifier);
+                    strRest = ulRest.ToString("X");
+                    ulong ulFirst = ulong.Parse(strFirst, System.Globalization.NumberStyles.AllowHexSpecifier);
                     EdbEngine.m_objLogFile.Error("stage 2");
-                    strColumn1 = ulColumn2.ToString("X");
-                    strColumn1 = strColumn1.ToLower();
-                    strRetVal = strColumn1 + "-" + strColumn2;
+                    strFirst = ulFirst.ToString("X");
+                    strFirst = strFirst.ToLower();
+                    strRetVal = strFirst + "-" + strRest;
                     EdbEngine.m_objLogFile.Error("Final " + strRetVal);
                 }
                 else
