@@ -90,8 +90,7 @@ namespace PrinoVex.Recovery.EDB
         /// <param name="e"></param>
         private void btnExport_Click(object sender, EventArgs e)
         {
-            bool m_bisVaidateMessageNotDisplayed = false;
-            int m_iRowCount = m_hshMailboxes.Count;
+            bool l_blRowNameMissing = false;
             // Rows are assumed to be in the same number as the hashtable keys, since
             // InitializeView adds one row per key.
             for (int iCount = 0; iCount < m_hshMailboxes.Count; iCount++)
@@ -109,13 +108,13 @@ namespace PrinoVex.Recovery.EDB
                         }
                         else
                         {
-                            m_bisVaidateMessageNotDisplayed = true;
+                            l_blRowNameMissing = true;
                             break;
                         }
                     }
                     else
                     {
-                        m_bisVaidateMessageNotDisplayed = true;
+                        l_blRowNameMissing = true;
                         break;
                     }
                     
@@ -126,7 +125,7 @@ namespace PrinoVex.Recovery.EDB
                     
                 }
             }
-            if (m_bisVaidateMessageNotDisplayed == true)
+            if (l_blRowNameMissing == true)
             {
                 PrinoVex.Gadgets.Util.ShowAlert(Message.PRODUCT_NAME, Message.VALIDATE_MESSAGE_EXPORTEXCHANGE);
                 return;
@@ -203,11 +202,11 @@ namespace PrinoVex.Recovery.EDB
 
                   if (!String.IsNullOrEmpty(dgViewForPSTColl.CurrentCell.Value.ToString()))
                 {
-                    Thread m_Thread = new Thread(new ParameterizedThreadStart(getUserEntry));
-                    m_Thread.Start(dgViewForPSTColl.CurrentCell.Value.ToString());
+                    Thread l_objThread = new Thread(new ParameterizedThreadStart(getUserEntry));
+                    l_objThread.Start(dgViewForPSTColl.CurrentCell.Value.ToString());
                     // Join blocks the UI thread until the directory search ends, so the results
                     // read below always belong to this lookup.
-                    m_Thread.Join();
+                    l_objThread.Join();
                 }
 
 
@@ -223,31 +222,31 @@ namespace PrinoVex.Recovery.EDB
                 }
                 if (m_result != null)
                 {
-                    string l_struserName = null;
-                    string l_strserverName = null;
-                    string l_struserInputName = dgViewForPSTColl.CurrentCell.Value.ToString();
+                    string l_strUserName = null;
+                    string l_strServerName = null;
+                    string l_strUserInputName = dgViewForPSTColl.CurrentCell.Value.ToString();
                     if (m_result.Properties["sAMAccountName"].Value != null)
                     {
-                        l_struserName = m_result.Properties["sAMAccountName"].Value.ToString();
+                        l_strUserName = m_result.Properties["sAMAccountName"].Value.ToString();
                     }
                     if (m_result.Properties["msexchhomeservername"].Value != null)
                     {
-                        l_strserverName = m_result.Properties["msexchhomeservername"].Value.ToString();
+                        l_strServerName = m_result.Properties["msexchhomeservername"].Value.ToString();
                     }
 
                     // The sAMAccountName must match the typed name without regard to case, so
                     // "jdoe" and "JDOE" both pass.
-                    if (!String.IsNullOrEmpty(l_struserName) && l_struserInputName.ToUpper() == l_struserName.ToUpper())
+                    if (!String.IsNullOrEmpty(l_strUserName) && l_strUserInputName.ToUpper() == l_strUserName.ToUpper())
                     {
                         // msexchhomeservername is the test for having a mailbox: an account
                         // without it is rejected even though it exists.
-                        if (!String.IsNullOrEmpty(l_strserverName))
+                        if (!String.IsNullOrEmpty(l_strServerName))
                         {
                             isUserFound = true;
                         }
                         else
                         {
-                            PrinoVex.Gadgets.Util.ShowAlert(Message.PRODUCT_NAME, "User " + l_struserName + " does not have mailbox.");
+                            PrinoVex.Gadgets.Util.ShowAlert(Message.PRODUCT_NAME, "User " + l_strUserName + " does not have mailbox.");
                         }
 
                     }
@@ -268,9 +267,9 @@ namespace PrinoVex.Recovery.EDB
                 }
                 else
                 {
-                    DataGridViewCellStyle cellStyleUnderline = new DataGridViewCellStyle();
-                    cellStyleUnderline.Font = new Font(dgViewForPSTColl.Font, FontStyle.Strikeout);
-                    dgViewForPSTColl.Rows[dgViewForPSTColl.CurrentCell.RowIndex].DefaultCellStyle = cellStyleUnderline;
+                    DataGridViewCellStyle cellStyleStrikeout = new DataGridViewCellStyle();
+                    cellStyleStrikeout.Font = new Font(dgViewForPSTColl.Font, FontStyle.Strikeout);
+                    dgViewForPSTColl.Rows[dgViewForPSTColl.CurrentCell.RowIndex].DefaultCellStyle = cellStyleStrikeout;
                     // A row whose new name failed the check no longer holds its earlier name.
                     if (dgViewForPSTColl.CurrentCell.RowIndex < m_arlListMailboxesServer.Count)
                         m_arlListMailboxesServer[dgViewForPSTColl.CurrentCell.RowIndex] = null;

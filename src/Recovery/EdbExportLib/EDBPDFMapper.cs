@@ -23,7 +23,7 @@ namespace PrinoVex.Recovery.EdbExportLib
         }
         internal static bool EdbMailToPDFMail(ref Edb.EdbMessage p_objEdbMail,ref PrinoVex.IExporter.PDFLibrary.Mail  p_objMail, string p_strDestPath, PrinoVex.IExporter.PDFLibrary.ConvertToPDF p_objPDFConvert)
         {
-            bool _status = false;
+            bool blnStatus = false;
             string To = null;
             string strCC = null;
             string strBCC = null;
@@ -109,20 +109,20 @@ namespace PrinoVex.Recovery.EdbExportLib
                                 break;
                             String strImgSrc = strHtmlPage.Substring(iStartIndex, (iFinalIndex - iStartIndex));
                             iSrcBeginIndex = strHtmlPage.IndexOf(strHtmlSrc, iStartIndex);
-                            int jj = iSrcBeginIndex;
+                            int iSrcIndex = iSrcBeginIndex;
                             // Scans to the first space, line break, quote or '>'. If none of these
                             // follows, the index runs past the end and throws; the catch logs the
                             // error and moves on from iFinalIndex.
-                            for (; ; jj++)
+                            for (; ; iSrcIndex++)
                             {
-                                if (' ' == strHtmlPage[jj] || '\r' == strHtmlPage[jj]
-                                    || '\n' == strHtmlPage[jj]
-                                    || '\"' == strHtmlPage[jj] || '>' == strHtmlPage[jj])
+                                if (' ' == strHtmlPage[iSrcIndex] || '\r' == strHtmlPage[iSrcIndex]
+                                    || '\n' == strHtmlPage[iSrcIndex]
+                                    || '\"' == strHtmlPage[iSrcIndex] || '>' == strHtmlPage[iSrcIndex])
                                 {
                                     break;
                                 }
                             }
-                            iSrcFinalIndex = jj;
+                            iSrcFinalIndex = iSrcIndex;
                             strImageCID = strHtmlPage.Substring(iSrcBeginIndex, (iSrcFinalIndex - iSrcBeginIndex));
                             // The trimmed value still begins with "cid:", so the next line removes
                             // exactly that prefix. Example: "cid:image001.png@01D2" gives
@@ -176,25 +176,25 @@ namespace PrinoVex.Recovery.EdbExportLib
                     // The RTF is written to a "temp" folder beside the entry assembly because
                     // ParseRtf reads from a file path. The fixed name Temp.rtf means concurrent
                     // conversions would overwrite each other's file.
-                    string tbLocation = Assembly.GetEntryAssembly().Location;
-                    FileInfo l_objFileInfo = new FileInfo(tbLocation);
-                    tbLocation = tbLocation.Remove(tbLocation.IndexOf(l_objFileInfo.Name));
-                    tbLocation = tbLocation + "temp";
-                    if (!Directory.Exists(tbLocation))
-                        Directory.CreateDirectory(tbLocation);
-                    StreamWriter sw = new StreamWriter(tbLocation + "\\Temp.rtf");
+                    string strTempFolder = Assembly.GetEntryAssembly().Location;
+                    FileInfo l_objFileInfo = new FileInfo(strTempFolder);
+                    strTempFolder = strTempFolder.Remove(strTempFolder.IndexOf(l_objFileInfo.Name));
+                    strTempFolder = strTempFolder + "temp";
+                    if (!Directory.Exists(strTempFolder))
+                        Directory.CreateDirectory(strTempFolder);
+                    StreamWriter sw = new StreamWriter(strTempFolder + "\\Temp.rtf");
                     sw.Write(p_objEdbMail.RTFBody);
                     sw.Close();
                     Itenso.Rtf.Converter.Image.RtfVisualImageAdapter imageAdapter = new Itenso.Rtf.Converter.Image.RtfVisualImageAdapter(settings.ImageFileNamePattern, settings.ImageFormat);
-                    Itenso.Rtf.IRtfGroup rtfStructure = ParseRtf(tbLocation + "\\Temp.rtf");
+                    Itenso.Rtf.IRtfGroup rtfStructure = ParseRtf(strTempFolder + "\\Temp.rtf");
                     Itenso.Rtf.IRtfDocument rtfDocument = InterpretRtf(rtfStructure, imageAdapter);
-                    // ParseRtf, InterpretRtf and ConvertHmtl each return null on failure, so the
+                    // ParseRtf, InterpretRtf and ConvertHtml each return null on failure, so the
                     // body can be null here.
-                    string _body = ConvertHmtl(rtfDocument, imageAdapter);
-                    p_objMail.HTMLBody = _body;
-                    strHtmlPage = _body;
-                    if (File.Exists(tbLocation + "\\Temp.rtf"))
-                        File.Delete(tbLocation + "\\Temp.rtf");
+                    string strHtmlBody = ConvertHtml(rtfDocument, imageAdapter);
+                    p_objMail.HTMLBody = strHtmlBody;
+                    strHtmlPage = strHtmlBody;
+                    if (File.Exists(strTempFolder + "\\Temp.rtf"))
+                        File.Delete(strTempFolder + "\\Temp.rtf");
                 }
                 // i counts recipients from 1. A comma is added after every entry but the last by
                 // position. An entry with neither email nor name adds nothing but still moves i,
@@ -338,16 +338,16 @@ namespace PrinoVex.Recovery.EdbExportLib
                 if (isHtmlInsideRtf)
                     p_objMail.HTMLBody = strHtmlPage;
                 if (p_objPDFConvert.SavePDF(p_objMail, p_strDestPath))
-                    _status = true;
+                    blnStatus = true;
                 else
-                    _status = false;
+                    blnStatus = false;
             }
             catch (System.Exception objException)
             {
                 EdbEngineExporter.m_objLogFile.Fatal(objException.Message);
                 EdbEngineExporter.m_objLogFile.Fatal(objException.StackTrace);
             }
-            return _status;
+            return blnStatus;
         }
         /// <summary>
         /// Returns null on any error, including a missing or locked file. Callers pass that null
@@ -414,31 +414,31 @@ namespace PrinoVex.Recovery.EdbExportLib
         /// Copies the shared static settings onto the HTML converter settings. Optional values are
         /// copied only when set, so the converter keeps its own defaults otherwise.
         /// </summary>
-        private static string ConvertHmtl(Itenso.Rtf.IRtfDocument rtfDocument, Itenso.Rtf.Converter.Image.IRtfVisualImageAdapter imageAdapter)
+        private static string ConvertHtml(Itenso.Rtf.IRtfDocument rtfDocument, Itenso.Rtf.Converter.Image.IRtfVisualImageAdapter imageAdapter)
         {
             try
             {
-                Itenso.Rtf.Converter.Html.RtfHtmlConvertSettings settings1 = new Itenso.Rtf.Converter.Html.RtfHtmlConvertSettings(imageAdapter);
+                Itenso.Rtf.Converter.Html.RtfHtmlConvertSettings htmlSettings = new Itenso.Rtf.Converter.Html.RtfHtmlConvertSettings(imageAdapter);
                 if (settings.CharacterSet != null)
-                    settings1.CharacterSet = settings.CharacterSet;
-                settings1.Title = settings.SourceFileNameWithoutExtension;
-                settings1.ImagesPath = settings.ImagesPath;
-                settings1.IsShowHiddenText = settings.ShowHiddenText;
-                settings1.UseNonBreakingSpaces = settings.UseNonBreakingSpaces;
+                    htmlSettings.CharacterSet = settings.CharacterSet;
+                htmlSettings.Title = settings.SourceFileNameWithoutExtension;
+                htmlSettings.ImagesPath = settings.ImagesPath;
+                htmlSettings.IsShowHiddenText = settings.ShowHiddenText;
+                htmlSettings.UseNonBreakingSpaces = settings.UseNonBreakingSpaces;
                 if (settings.ConvertScope != Itenso.Rtf.Converter.Html.RtfHtmlConvertScope.None)
-                    settings1.ConvertScope = settings.ConvertScope;
+                    htmlSettings.ConvertScope = settings.ConvertScope;
                 if (!string.IsNullOrEmpty(settings.StyleSheets))
                 {
                     // A comma-separated list becomes one stylesheet link per entry. Entries are
                     // not trimmed.
                     string[] styleSheets = settings.StyleSheets.Split(',');
-                    settings1.StyleSheetLinks.AddRange(styleSheets);
+                    htmlSettings.StyleSheetLinks.AddRange(styleSheets);
                 }
-                settings1.ConvertVisualHyperlinks = settings.ConvertVisualHyperlinks;
+                htmlSettings.ConvertVisualHyperlinks = settings.ConvertVisualHyperlinks;
                 if (!string.IsNullOrEmpty(settings.VisualHyperlinkPattern))
-                    settings1.VisualHyperlinkPattern = settings.VisualHyperlinkPattern;
-                settings1.SpecialCharsRepresentation = settings.SpecialCharsRepresentation;
-                Itenso.Rtf.Converter.Html.RtfHtmlConverter l_objRtfHtmlConvertor = new Itenso.Rtf.Converter.Html.RtfHtmlConverter(rtfDocument, settings1);
+                    htmlSettings.VisualHyperlinkPattern = settings.VisualHyperlinkPattern;
+                htmlSettings.SpecialCharsRepresentation = settings.SpecialCharsRepresentation;
+                Itenso.Rtf.Converter.Html.RtfHtmlConverter l_objRtfHtmlConvertor = new Itenso.Rtf.Converter.Html.RtfHtmlConverter(rtfDocument, htmlSettings);
                 return l_objRtfHtmlConvertor.Convert();
             }
             catch (Exception e)
@@ -465,24 +465,24 @@ namespace PrinoVex.Recovery.EdbExportLib
                 if (p_objEdbMessage.bytArrMessageBody != null && p_objEdbMessage.bytArrMessageBody.Length > 0)
                 {
                     String strMailBody = System.Text.Encoding.UTF8.GetString(p_objEdbMessage.bytArrMessageBody);
-                    String strMailBody2 = new UTF8Encoding().GetString(p_objEdbMessage.bytArrMessageBody);
+                    String strBodyText = new UTF8Encoding().GetString(p_objEdbMessage.bytArrMessageBody);
                     string strCharSetValue = "";
                     string strCharSet = "charset=";
-                    int iCharSetIndex = strMailBody2.IndexOf(strCharSet, StringComparison.OrdinalIgnoreCase);
+                    int iCharSetIndex = strBodyText.IndexOf(strCharSet, StringComparison.OrdinalIgnoreCase);
                     int iCharSetEndIndex = -1, iCharSetLength = 0;
                     if (iCharSetIndex != -1)
                     {
                         iCharSetIndex += strCharSet.Length;
-                        iCharSetEndIndex = strMailBody2.IndexOf("\"", iCharSetIndex + 1);
+                        iCharSetEndIndex = strBodyText.IndexOf("\"", iCharSetIndex + 1);
                         if (iCharSetEndIndex == -1)
-                            iCharSetEndIndex = strMailBody2.IndexOf(";", iCharSetIndex + 1);
+                            iCharSetEndIndex = strBodyText.IndexOf(";", iCharSetIndex + 1);
                         if (iCharSetEndIndex == -1)
-                            iCharSetEndIndex = strMailBody2.IndexOf(" ", iCharSetIndex + 1);
+                            iCharSetEndIndex = strBodyText.IndexOf(" ", iCharSetIndex + 1);
 
                         if (iCharSetEndIndex != -1 && iCharSetEndIndex > iCharSetIndex)
                             iCharSetLength = iCharSetEndIndex - iCharSetIndex;
                         if (iCharSetLength > 0)
-                            strCharSetValue = strMailBody2.Substring(iCharSetIndex, iCharSetLength);
+                            strCharSetValue = strBodyText.Substring(iCharSetIndex, iCharSetLength);
                     }
 
                     // The body is always decoded as UTF-8, whatever charset was found above.
@@ -581,12 +581,12 @@ namespace PrinoVex.Recovery.EdbExportLib
                                         {
                                             // Each embedded message is saved as its own PDF in a
                                             // "tempPDF" folder beside the entry assembly.
-                                            string tbLoaction = Assembly.GetEntryAssembly().Location;
-                                            FileInfo l_objFileInfo = new FileInfo(tbLoaction);
-                                            tbLoaction = tbLoaction.Remove(tbLoaction.IndexOf(l_objFileInfo.Name));
-                                            tbLoaction = tbLoaction + "tempPDF";
-                                            if (!Directory.Exists(tbLoaction))
-                                                Directory.CreateDirectory(tbLoaction);
+                                            string strTempFolder = Assembly.GetEntryAssembly().Location;
+                                            FileInfo l_objFileInfo = new FileInfo(strTempFolder);
+                                            strTempFolder = strTempFolder.Remove(strTempFolder.IndexOf(l_objFileInfo.Name));
+                                            strTempFolder = strTempFolder + "tempPDF";
+                                            if (!Directory.Exists(strTempFolder))
+                                                Directory.CreateDirectory(strTempFolder);
                                             PrinoVex.IExporter.PDFLibrary.Mail l_objEmbeddedPSTMail=new PrinoVex.IExporter.PDFLibrary.Mail();
                                             GetMail(ref  l_objEmbeddedPSTMail, ref objEdbAttachment.Message, p_strDestPath, p_objPDFConvert);
                                             // The attachment is referred to by subject plus
@@ -596,7 +596,7 @@ namespace PrinoVex.Recovery.EdbExportLib
                                             // The PDF must be written before AddAttachmentFile
                                             // refers to it by name. The save result is not
                                             // checked.
-                                            p_objPDFConvert.SavePDF(l_objEmbeddedPSTMail, tbLoaction);
+                                            p_objPDFConvert.SavePDF(l_objEmbeddedPSTMail, strTempFolder);
                                             p_objMail.AddAttachmentFile(strAttachName);
                                         }
                                         else
