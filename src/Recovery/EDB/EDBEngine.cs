@@ -348,7 +348,7 @@ namespace PrinoVex.Recovery.Edb
             int l_intPageCounter = 0;
             int l_intRowcounter = 0;
             int l_intKeyCount = 0;
-            IntX l_ixKey = (IntX)0;
+            IntX l_ixKey = 0;
 
             int l_intTabID = 0;
             EdbTable l_objTable = null;

@@ -776,7 +776,7 @@ namespace PrinoVex.Recovery.EDB.Controls
                 {
                     // The public store is read from key 0 of the shared table; both root folder
                     // IDs must exist or no public branch is added.
-                    EDBPublicFolder objPublicFolder = (EDBPublicFolder)EDBPublicFolder.hshEDBPublicFolder[(int)0];
+                    EDBPublicFolder objPublicFolder = (EDBPublicFolder)EDBPublicFolder.hshEDBPublicFolder[0];
                     if (!objPublicFolder.PublicFolders.Contains("0100000000000006"))
                     {
                         m_objLogFile.Debug("Does not contain Public root folder");
